@@ -1,0 +1,21 @@
+namespace DeviceStorage
+{
+    public enum DeviceType
+    {
+        ZEUS4_MC = 0,
+        ZEUS4_MC_LITE = 14,
+        ZEUS4_VD = 1,
+        ZEUS4_VD_LITE = 2,
+        ZEUS8 = 16,
+        GSW1 = 3,
+        GSW2 = 4,
+        Normal = 5,
+        KP = 6,
+        KP_LCD = 7,
+        KC = 8,
+        WLOCK = 10,
+        GSW2_TORSARIA = 11,
+        WIGI = 12,
+        ALBA = 15,
+    }
+}

@@ -1,0 +1,7 @@
+namespace DeviceStorage
+{
+    public interface IDbManager{
+        void ResetAllChanged(int deviceId);
+        bool IsDataChanged(int deviceId);
+    }
+}

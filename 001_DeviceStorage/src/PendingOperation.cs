@@ -1,0 +1,9 @@
+namespace DeviceStorage
+{
+  public class PendingOperation
+  {
+    public int DeviceId { get; set; }
+    public int HwOperation { get; set; }
+    public bool Finished { get; set; }
+  }
+}

@@ -1,0 +1,8 @@
+namespace EasySetDroid
+{
+    public interface IDeviceTab
+    {
+        string Title { get; set; }
+        string Identifier { get; set; }
+    }
+}
