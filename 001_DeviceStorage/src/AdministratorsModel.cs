@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using I18NPortable;
-using Shared.ServerConnector;
 
 namespace DeviceStorage
 {

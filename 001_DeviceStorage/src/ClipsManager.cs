@@ -22,7 +22,7 @@ namespace DeviceStorage
 
         public Userclip GetFirstEmpty(int deviceId)
         {
-            return GetAll(deviceId).FirstOrDefault(x => x.PhoneNumber == "0");
+            return GetAll(deviceId).FirstOrDefault(x => string.IsNullOrEmpty(x.PhoneNumber) || x.PhoneNumber == "0");
         }
 
         public IEnumerable<Userclip> GetAll(int deviceId)
@@ -33,7 +33,7 @@ namespace DeviceStorage
         public IEnumerable<PutRequestOperation> GetPutOperations(int deviceId)
         {
             List<PutRequestOperation> output = new List<PutRequestOperation>();
-            IEnumerable<Userclip> changedClips = repository.Get(x => x.DeviceID == deviceId && x.Changed);
+            IEnumerable<Userclip> changedClips = repository.Get<Userclip>(x => x.DeviceID == deviceId && x.Changed);
 
             foreach (Userclip dbClip in changedClips)
             {
@@ -47,7 +47,7 @@ namespace DeviceStorage
         public IEnumerable<PutMultipleRequestOperation> GetPutMultipleOperations(int deviceId)
         {
             List<PutMultipleRequestOperation> output = new List<PutMultipleRequestOperation>();
-            IEnumerable<Userclip> changedClips = repository.Get(x => x.DeviceID == deviceId && x.Changed);
+            IEnumerable<Userclip> changedClips = repository.Get<Userclip>(x => x.DeviceID == deviceId && x.Changed);
 
             var toUp = new List<JsonData>();
             foreach (Userclip dbClip in changedClips)
@@ -79,7 +79,7 @@ namespace DeviceStorage
 
         public bool IsDataChanged(int deviceId)
         {
-            return repository.Get(x => x.DeviceID.Equals(deviceId) && x.Changed).FirstOrDefault() != null;
+            return repository.Get<Userclip>(x => x.DeviceID.Equals(deviceId) && x.Changed).FirstOrDefault() != null;
         }
 
         public void ResetAllChanged(int deviceId)

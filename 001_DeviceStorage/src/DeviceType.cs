@@ -17,5 +17,14 @@ namespace DeviceStorage
         GSW2_TORSARIA = 11,
         WIGI = 12,
         ALBA = 15,
+        SoloAlba = ALBA,
+        Zeus = ZEUS4_MC,
+        Stun_plus = ZEUS4_VD,
+        Yoda = ZEUS4_VD_LITE,
+        Vador = ZEUS4_MC_LITE,
+        KXT1Ultimate = 2,
+        Control = 9,
+        EasyManager = 17,
+        ComNetDongle = 18,
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using I18N.Portable;
 
 namespace DeviceStorage
 {

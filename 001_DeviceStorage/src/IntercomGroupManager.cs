@@ -12,12 +12,12 @@ namespace DeviceStorage
 
         public IEnumerable<IntercomGroup> GetAll(int deviceId)
         {
-            return new List<IntercomGroup>(repository.Get(d => d.deviceId.Equals(deviceId)));
+            return new List<IntercomGroup>(repository.Get<IntercomGroup>(d => d.deviceId.Equals(deviceId)));
         }
 
         public IEnumerable<JsonData> GetJsonObjList(int deviceId)
         {
-            IEnumerable<IntercomGroup> groupsDb = repository.Get(x => x.deviceId.Equals(deviceId));
+            IEnumerable<IntercomGroup> groupsDb = repository.Get<IntercomGroup>(x => x.deviceId.Equals(deviceId));
             List<JsonData> output = new List<JsonData>();
 
             foreach (IntercomGroup dbG in groupsDb)
@@ -43,7 +43,7 @@ namespace DeviceStorage
 
         public bool IsDataChanged(int deviceId)
         {
-            return repository.Get(x => x.deviceId.Equals(deviceId) && x.Changed).FirstOrDefault() != null;
+            return repository.Get<IntercomGroup>(x => x.deviceId.Equals(deviceId) && x.Changed).FirstOrDefault() != null;
         }
 
         public void ResetAllChanged(int deviceId)
@@ -68,10 +68,16 @@ namespace DeviceStorage
             repository = new Repository<IntercomGroup>(conn);
         }
 
+        public IEnumerable<PutRequestOperation> GetPutOperations(int deviceId)
+        {
+            return repository.Get<IntercomGroup>(x => x.deviceId == deviceId && x.Changed)
+                .Select(g => new PutRequestOperation(String.Format("/rest/dev_intercom_lcd/{0}/", g.Id), GetJson(g))).ToList();
+        }
+
         public IEnumerable<PutMultipleRequestOperation> GetPutMultipleOperations(int deviceId)
         {
             List<PutMultipleRequestOperation> output = new List<PutMultipleRequestOperation>();
-            IEnumerable<IntercomGroup> changedGroups = repository.Get(x => x.deviceId == deviceId && x.Changed);
+            IEnumerable<IntercomGroup> changedGroups = repository.Get<IntercomGroup>(x => x.deviceId == deviceId && x.Changed);
             var toUp = new List<JsonData>();
             foreach (IntercomGroup dbG in changedGroups)
             {

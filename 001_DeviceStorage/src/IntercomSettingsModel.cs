@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using I18NPortable;
-using Shared.ServerConnector;
 
 namespace DeviceStorage
 {

@@ -1,5 +1,4 @@
 using I18NPortable;
-using Shared.ServerConnector;
 
 namespace DeviceStorage
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using I18NPortable;
-using Shared.ServerConnector;
 
 namespace DeviceStorage
 {

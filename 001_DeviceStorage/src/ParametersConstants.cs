@@ -310,14 +310,14 @@ namespace DeviceStorage
 			{4, "EIS ENTRY-CONTROLLER"}
 		};
 
-		public static string[] GetOutputOptions(int outputsCount, bool showNotUsed = false)
+		public static string[] GetOutputOptions(int outputsCount, bool isForWicketSetting = false)
 		{
 		    var outputOptions = new List<string>();
 			for (var i = 0; i < outputsCount; i++){
 			    outputOptions.Add("Output".Translate(i + 1));	
 			}
 		    
-		    if (showNotUsed) {
+		    if (isForWicketSetting) {
 			    outputOptions.Insert(0, "NotUsed".Translate());
 		    }
 

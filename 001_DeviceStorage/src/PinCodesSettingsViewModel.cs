@@ -43,7 +43,7 @@ namespace DeviceStorage
                 return GetIntProperty(
                     _codes1Output,
                     0, //default mode
-                    maxVal: OutputModes.GetUpperBound(0));
+                    max: OutputModes.GetUpperBound(0));
             }
             set
             {
@@ -58,7 +58,7 @@ namespace DeviceStorage
                 return GetIntProperty(
                     _codes2Output,
                     0, //default mode
-                    maxVal: OutputModes.GetUpperBound(0));
+                    max: OutputModes.GetUpperBound(0));
             }
             set
             {

@@ -37,13 +37,13 @@ namespace DeviceStorage
             }
         }
 
-        protected int GetIntProperty(Settings property, int defaultVal, int? maxVal = null, int? minVal = null)
+        protected int GetIntProperty(Settings property, int defaultVal = 0, int? max = null, int? minVal = null)
         {
             int val = defaultVal;
 
             if (property != null && int.TryParse(property.Value, out val))
             {
-                if ((maxVal != null && maxVal < val) ||
+                if ((max != null && max < val) ||
                     (minVal != null && minVal > val))
                     val = defaultVal;
             }
@@ -51,7 +51,7 @@ namespace DeviceStorage
             return val;
         }
 
-        protected bool GetBoolProperty(Settings property, bool defaultVal)
+        protected bool GetBoolProperty(Settings property, bool defaultVal = false)
         {
             if (property == null)
                 return defaultVal;
