@@ -9,7 +9,6 @@ using Android.Support.V4.App;
 using Android.Support.V7.App;
 using Android.Widget;
 using Android.Views;
-using Cheeseknife;
 
 using EasySetDroid.Services;
 

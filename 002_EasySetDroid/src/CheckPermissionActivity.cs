@@ -9,7 +9,6 @@ using Android.Support.V4.Content;
 using Android.Support.V7.Widget;
 using Android.Widget;
 
-using Cheeseknife;
 
 using ServerConector;
 using EasySetDroid.Services;

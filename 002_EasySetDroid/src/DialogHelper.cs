@@ -537,7 +537,7 @@ namespace EasySetDroid
             alert.Show();
         }
 
-        public static ProgressDialog CreateProgressDialog(Context context, string message, string title, bool indeterminate, Action abortAction = null)
+        public static ProgressDialog CreateProgressDialog(Context context, string message, string title = "", bool indeterminate = true, Action abortAction = null)
         {
             ProgressDialog progDlg = new ProgressDialog(context, Resource.Style.ProgressDialogCustom);
             progDlg.Indeterminate = indeterminate;

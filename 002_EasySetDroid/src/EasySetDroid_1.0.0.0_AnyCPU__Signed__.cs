@@ -6,16 +6,12 @@ using Android.Support.Design.Widget;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
-using Cheeseknife;
 using DeviceStorage;
 using Java.Lang;
 using LocalizationService;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ServerConnector;
-using ServerConnector.CommunicationCommands;
-using ServerConnector.Devices;
-using ServerConnector.Network;
 using System;
 using System.Collections.Generic;
 

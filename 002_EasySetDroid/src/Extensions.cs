@@ -27,6 +27,11 @@ namespace EasySetDroid
             return await task;  // Unwrap result/re-throw
         }
 
+        public static string Translate(string key, params object[] args)
+        {
+            return I18NPortable.Extensions.Translate(key, args);
+        }
+
 
     }
 }

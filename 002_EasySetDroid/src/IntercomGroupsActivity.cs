@@ -4,7 +4,6 @@ using Android.App;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Cheeseknife;
 using Android.Content.PM;
 using Android.Support.V7.Widget;
 using Android.Content;

@@ -15,7 +15,6 @@ using Android.Views;
 using Android.Content;
 using Android.Support.V7.App;
 
-using Cheeseknife;
 using ServerConector;
 using EasySetDroid.Services;
 using EasySetDroid.Utils;

@@ -76,7 +76,7 @@ namespace EasySetDroid
 		/// <param name="value">Data value</param>
 		/// <param name="itemDivider">Whether to show item divider.</param>
 		/// <param name="id">View ID</param>
-		public SubValueView (Context context, string caption, string value, bool itemDivider, int id) : base (context, null)
+		public SubValueView (Context context, string caption, string value = "", bool itemDivider = true, int id = 0) : base (context, null)
 		{
 			SetupLayout (id);
 			SetupChildren ();

@@ -75,7 +75,7 @@ namespace EasySetDroid
 
     private void SetupToolBar()
     {
-      var toolBar = FindViewById<Toolbar>(Resource.Id.toolbar);
+      var toolBar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
       SetSupportActionBar(toolBar);
       SupportActionBar.SetDisplayHomeAsUpEnabled(true);
     }

@@ -6,7 +6,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using DeviceStorage;
-using FloatingActionButton = Refractored.FabControl.FloatingActionButton;
+using FloatingActionButton = com.refractored.fab.FloatingActionButton;
 using Android.Support.V7.Widget;
 using Android.Support.V7.App;
 using Android.Graphics;

@@ -62,7 +62,7 @@ namespace EasySetDroid
 			_extendedCodes = Arguments.GetBoolean(EXTRA_EXTENDED_CODES, false);
 			_model = new DeviceStorage.VideoPinCodesModel(EasySetApp.Current.VideoPinCodeManager, _deviceId, _extendedCodes);
 
-			_code = TorsariaVPinCodePagerAdapter._code;
+			_code = Activity is VideoPinDialog ? VideoCodePagerAdapter._code : TorsariaVPinCodePagerAdapter._code;
 			_codeCopy = EasySetApp.Current.VideoPinCodeManager.GetCode(_codeId);
 
 			LinearLayout sections = View.FindViewById<LinearLayout>(Resource.Id.linearLayoutSections);

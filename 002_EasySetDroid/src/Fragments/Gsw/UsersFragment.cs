@@ -4,7 +4,6 @@ using Android.Runtime;
 using Android.Support.V4.App;
 using Android.Support.V7.Widget;
 using Android.Views;
-using Cheeseknife;
 using DeviceStorage;
 using I18NPortable;
 using System;

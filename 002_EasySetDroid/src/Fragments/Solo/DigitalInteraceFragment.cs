@@ -1,7 +1,6 @@
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using EasySetDroid.Controls;
 using DeviceStorage;
 using I18NPortable;
 namespace EasySetDroid.Fragments.Solo

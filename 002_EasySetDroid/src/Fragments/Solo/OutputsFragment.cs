@@ -2,7 +2,6 @@ using System;
 using Android.OS;
 using Android.Views;
 using DeviceStorage;
-using EasySetDroid.Controls;
 using Android.Widget;
 using I18NPortable;
 using System.Collections.Generic;
