@@ -71,11 +71,11 @@ namespace EasySetDroid
 		public partial class Id
 		{
 			
-			// aapt resource value: 0x7F050044
-			public const int action_save = 2131034180;
+			// aapt resource value: 0x7F050045
+			public const int action_save = 2131034181;
 			
-			// aapt resource value: 0x7F05002F
-			public const int btnAdd = 2131034159;
+			// aapt resource value: 0x7F050030
+			public const int btnAdd = 2131034160;
 			
 			// aapt resource value: 0x7F050014
 			public const int btn_off = 2131034132;
@@ -83,17 +83,17 @@ namespace EasySetDroid
 			// aapt resource value: 0x7F050013
 			public const int btn_on = 2131034131;
 			
-			// aapt resource value: 0x7F050021
-			public const int buttonDelete = 2131034145;
+			// aapt resource value: 0x7F050022
+			public const int buttonDelete = 2131034146;
 			
-			// aapt resource value: 0x7F05003B
-			public const int buttonDeleteX = 2131034171;
+			// aapt resource value: 0x7F05003C
+			public const int buttonDeleteX = 2131034172;
 			
 			// aapt resource value: 0x7F050000
 			public const int clipOutput = 2131034112;
 			
-			// aapt resource value: 0x7F050017
-			public const int container = 2131034135;
+			// aapt resource value: 0x7F050018
+			public const int container = 2131034136;
 			
 			// aapt resource value: 0x7F050005
 			public const int das_event_number_text_view = 2131034117;
@@ -107,65 +107,65 @@ namespace EasySetDroid
 			// aapt resource value: 0x7F050009
 			public const int deviceList = 2131034121;
 			
-			// aapt resource value: 0x7F05002E
-			public const int fabAdd = 2131034158;
+			// aapt resource value: 0x7F05002F
+			public const int fabAdd = 2131034159;
 			
-			// aapt resource value: 0x7F050041
-			public const int fab_add = 2131034177;
+			// aapt resource value: 0x7F050042
+			public const int fab_add = 2131034178;
 			
-			// aapt resource value: 0x7F05003E
-			public const int fab_add_X = 2131034174;
+			// aapt resource value: 0x7F05003F
+			public const int fab_add_X = 2131034175;
 			
-			// aapt resource value: 0x7F050036
-			public const int fragmentContainer = 2131034166;
+			// aapt resource value: 0x7F050037
+			public const int fragmentContainer = 2131034167;
+			
+			// aapt resource value: 0x7F050027
+			public const int imageView2 = 2131034151;
 			
 			// aapt resource value: 0x7F050026
-			public const int imageView2 = 2131034150;
+			public const int imageViewSMS = 2131034150;
 			
-			// aapt resource value: 0x7F050025
-			public const int imageViewSMS = 2131034149;
+			// aapt resource value: 0x7F05003E
+			public const int img_notif = 2131034174;
 			
-			// aapt resource value: 0x7F05003D
-			public const int img_notif = 2131034173;
+			// aapt resource value: 0x7F050017
+			public const int input_output_title_off = 2131034135;
 			
 			// aapt resource value: 0x7F050016
-			public const int input_output_title_off = 2131034134;
+			public const int input_output_title_on = 2131034134;
 			
-			// aapt resource value: 0x7F050015
-			public const int input_output_title_on = 2131034133;
+			// aapt resource value: 0x7F05001C
+			public const int itemDivider = 2131034140;
 			
-			// aapt resource value: 0x7F05001B
-			public const int itemDivider = 2131034139;
-			
-			// aapt resource value: 0x7F05001D
-			public const int itemImage = 2131034141;
+			// aapt resource value: 0x7F05001E
+			public const int itemImage = 2131034142;
 			
 			// aapt resource value: 0x7F050008
 			public const int item_divider = 2131034120;
 			
+			// aapt resource value: 0x7F05001A
+			public const int lblCaption = 2131034138;
+			
+			// aapt resource value: 0x7F05001D
+			public const int lblValue = 2131034141;
+			
+			// aapt resource value: 0x7F050033
+			public const int linearLayoutSections = 2131034163;
+			
+			// aapt resource value: 0x7F050028
+			public const int listView = 2131034152;
+			
+			// aapt resource value: 0x7F050040
+			public const int lv = 2131034176;
+			
 			// aapt resource value: 0x7F050019
-			public const int lblCaption = 2131034137;
+			public const int lvGroups = 2131034137;
 			
-			// aapt resource value: 0x7F05001C
-			public const int lblValue = 2131034140;
-			
-			// aapt resource value: 0x7F050032
-			public const int linearLayoutSections = 2131034162;
-			
-			// aapt resource value: 0x7F050027
-			public const int listView = 2131034151;
-			
-			// aapt resource value: 0x7F05003F
-			public const int lv = 2131034175;
-			
-			// aapt resource value: 0x7F050018
-			public const int lvGroups = 2131034136;
+			// aapt resource value: 0x7F050044
+			public const int menu_edit = 2131034180;
 			
 			// aapt resource value: 0x7F050043
-			public const int menu_edit = 2131034179;
-			
-			// aapt resource value: 0x7F050042
-			public const int menu_sync = 2131034178;
+			public const int menu_sync = 2131034179;
 			
 			// aapt resource value: 0x7F050004
 			public const int notification_layout = 2131034116;
@@ -179,26 +179,26 @@ namespace EasySetDroid
 			// aapt resource value: 0x7F05000A
 			public const int numberPicker1 = 2131034122;
 			
-			// aapt resource value: 0x7F050029
-			public const int password = 2131034153;
+			// aapt resource value: 0x7F05002A
+			public const int password = 2131034154;
 			
-			// aapt resource value: 0x7F050037
-			public const int pintab = 2131034167;
+			// aapt resource value: 0x7F050038
+			public const int pintab = 2131034168;
 			
-			// aapt resource value: 0x7F05002D
-			public const int recyclerView = 2131034157;
+			// aapt resource value: 0x7F05002E
+			public const int recyclerView = 2131034158;
 			
-			// aapt resource value: 0x7F050040
-			public const int recycler_view = 2131034176;
+			// aapt resource value: 0x7F050041
+			public const int recycler_view = 2131034177;
 			
-			// aapt resource value: 0x7F050033
-			public const int root = 2131034163;
+			// aapt resource value: 0x7F050034
+			public const int root = 2131034164;
 			
-			// aapt resource value: 0x7F050045
-			public const int save = 2131034181;
+			// aapt resource value: 0x7F050046
+			public const int save = 2131034182;
 			
-			// aapt resource value: 0x7F050030
-			public const int section_header = 2131034160;
+			// aapt resource value: 0x7F050031
+			public const int section_header = 2131034161;
 			
 			// aapt resource value: 0x7F050001
 			public const int securityMode = 2131034113;
@@ -209,50 +209,50 @@ namespace EasySetDroid
 			// aapt resource value: 0x7F050002
 			public const int showUserClips = 2131034114;
 			
-			// aapt resource value: 0x7F05002A
-			public const int signIn = 2131034154;
-			
 			// aapt resource value: 0x7F05002B
-			public const int sliding_tabs = 2131034155;
+			public const int signIn = 2131034155;
 			
-			// aapt resource value: 0x7F05001E
-			public const int swipeLayout = 2131034142;
-			
-			// aapt resource value: 0x7F050038
-			public const int swipe_layout = 2131034168;
-			
-			// aapt resource value: 0x7F050039
-			public const int swipe_layout_frame = 2131034169;
-			
-			// aapt resource value: 0x7F05001A
-			public const int switchValue = 2131034138;
-			
-			// aapt resource value: 0x7F050020
-			public const int textViewDelete = 2131034144;
-			
-			// aapt resource value: 0x7F050022
-			public const int textViewName = 2131034146;
-			
-			// aapt resource value: 0x7F050024
-			public const int textViewPhone = 2131034148;
+			// aapt resource value: 0x7F05002C
+			public const int sliding_tabs = 2131034156;
 			
 			// aapt resource value: 0x7F05001F
-			public const int textViewUndo = 2131034143;
+			public const int swipeLayout = 2131034143;
+			
+			// aapt resource value: 0x7F050039
+			public const int swipe_layout = 2131034169;
+			
+			// aapt resource value: 0x7F05003A
+			public const int swipe_layout_frame = 2131034170;
+			
+			// aapt resource value: 0x7F05001B
+			public const int switchValue = 2131034139;
+			
+			// aapt resource value: 0x7F050021
+			public const int textViewDelete = 2131034145;
 			
 			// aapt resource value: 0x7F050023
-			public const int textViewUser = 2131034147;
+			public const int textViewName = 2131034147;
 			
-			// aapt resource value: 0x7F05003C
-			public const int textViewValue = 2131034172;
+			// aapt resource value: 0x7F050025
+			public const int textViewPhone = 2131034149;
+			
+			// aapt resource value: 0x7F050020
+			public const int textViewUndo = 2131034144;
+			
+			// aapt resource value: 0x7F050024
+			public const int textViewUser = 2131034148;
+			
+			// aapt resource value: 0x7F05003D
+			public const int textViewValue = 2131034173;
 			
 			// aapt resource value: 0x7F050003
 			public const int toolbar = 2131034115;
 			
-			// aapt resource value: 0x7F050034
-			public const int torsaria_pin_code_main_view = 2131034164;
-			
 			// aapt resource value: 0x7F050035
-			public const int torsaria_settings_root_layout = 2131034165;
+			public const int torsaria_pin_code_main_view = 2131034165;
+			
+			// aapt resource value: 0x7F050036
+			public const int torsaria_settings_root_layout = 2131034166;
 			
 			// aapt resource value: 0x7F05000B
 			public const int tvRangeLeft = 2131034123;
@@ -269,17 +269,20 @@ namespace EasySetDroid
 			// aapt resource value: 0x7F050012
 			public const int tv_state = 2131034130;
 			
-			// aapt resource value: 0x7F05003A
-			public const int tv_swipe_delete_label = 2131034170;
+			// aapt resource value: 0x7F05003B
+			public const int tv_swipe_delete_label = 2131034171;
 			
-			// aapt resource value: 0x7F050031
-			public const int userContainer = 2131034161;
+			// aapt resource value: 0x7F050015
+			public const int units = 2131034133;
 			
-			// aapt resource value: 0x7F050028
-			public const int userName = 2131034152;
+			// aapt resource value: 0x7F050032
+			public const int userContainer = 2131034162;
 			
-			// aapt resource value: 0x7F05002C
-			public const int viewpager = 2131034156;
+			// aapt resource value: 0x7F050029
+			public const int userName = 2131034153;
+			
+			// aapt resource value: 0x7F05002D
+			public const int viewpager = 2131034157;
 			
 			private Id()
 			{
@@ -311,82 +314,85 @@ namespace EasySetDroid
 			public const int direct_control_card = 2130903046;
 			
 			// aapt resource value: 0x7F030007
-			public const int edit_output_title = 2130903047;
+			public const int DirectControl = 2130903047;
 			
 			// aapt resource value: 0x7F030008
-			public const int FragmentOptionsSolo = 2130903048;
+			public const int edit_output_title = 2130903048;
 			
 			// aapt resource value: 0x7F030009
-			public const int IntercomGroups = 2130903049;
+			public const int FragmentOptionsSolo = 2130903049;
 			
 			// aapt resource value: 0x7F03000A
-			public const int item_checkboxview = 2130903050;
+			public const int IntercomGroups = 2130903050;
 			
 			// aapt resource value: 0x7F03000B
-			public const int item_subvalueview = 2130903051;
+			public const int item_checkboxview = 2130903051;
 			
 			// aapt resource value: 0x7F03000C
-			public const int item_torsaria_clip_recycler = 2130903052;
+			public const int item_subvalueview = 2130903052;
 			
 			// aapt resource value: 0x7F03000D
-			public const int layout_torsaria_output_links = 2130903053;
+			public const int item_torsaria_clip_recycler = 2130903053;
 			
 			// aapt resource value: 0x7F03000E
-			public const int Login = 2130903054;
+			public const int layout_torsaria_output_links = 2130903054;
 			
 			// aapt resource value: 0x7F03000F
-			public const int Main = 2130903055;
+			public const int Login = 2130903055;
 			
 			// aapt resource value: 0x7F030010
-			public const int recycler_fab_fragment = 2130903056;
+			public const int Main = 2130903056;
 			
 			// aapt resource value: 0x7F030011
-			public const int RecyclerViewLayout = 2130903057;
+			public const int recycler_fab_fragment = 2130903057;
 			
 			// aapt resource value: 0x7F030012
-			public const int section = 2130903058;
+			public const int RecyclerViewLayout = 2130903058;
 			
 			// aapt resource value: 0x7F030013
-			public const int SPinCodeContainer = 2130903059;
+			public const int section = 2130903059;
 			
 			// aapt resource value: 0x7F030014
-			public const int sPinCodeDialogContent = 2130903060;
+			public const int SPinCodeContainer = 2130903060;
 			
 			// aapt resource value: 0x7F030015
-			public const int sPinOutputLinksContent = 2130903061;
+			public const int sPinCodeDialogContent = 2130903061;
 			
 			// aapt resource value: 0x7F030016
-			public const int torsaria_module_layout = 2130903062;
+			public const int sPinOutputLinksContent = 2130903062;
 			
 			// aapt resource value: 0x7F030017
-			public const int torsaria_modules_fragment = 2130903063;
+			public const int torsaria_module_layout = 2130903063;
 			
 			// aapt resource value: 0x7F030018
-			public const int torsaria_pin_code = 2130903064;
+			public const int torsaria_modules_fragment = 2130903064;
 			
 			// aapt resource value: 0x7F030019
-			public const int torsaria_settings_fragment = 2130903065;
+			public const int torsaria_pin_code = 2130903065;
 			
 			// aapt resource value: 0x7F03001A
-			public const int TorsariaCodesFragment = 2130903066;
+			public const int torsaria_settings_fragment = 2130903066;
 			
 			// aapt resource value: 0x7F03001B
-			public const int TorsariaLinks = 2130903067;
+			public const int TorsariaCodesFragment = 2130903067;
 			
 			// aapt resource value: 0x7F03001C
-			public const int TorsariaPinCodeContent = 2130903068;
+			public const int TorsariaLinks = 2130903068;
 			
 			// aapt resource value: 0x7F03001D
-			public const int TorsariaPinCodeItem = 2130903069;
+			public const int TorsariaPinCodeContent = 2130903069;
 			
 			// aapt resource value: 0x7F03001E
-			public const int TorsariaPinCodesPage = 2130903070;
+			public const int TorsariaPinCodeItem = 2130903070;
 			
 			// aapt resource value: 0x7F03001F
-			public const int user_clips = 2130903071;
+			public const int TorsariaPinCodesPage = 2130903071;
 			
 			// aapt resource value: 0x7F030020
-			public const int VPINCodesActivity = 2130903072;
+			public const int user_clips = 2130903072;
+			
+			// aapt resource value: 0x7F030021
+			public const int VPINCodesActivity = 2130903073;
 			
 			private Layout()
 			{

@@ -40,6 +40,8 @@ namespace EasySetDroid
 
         public List<IDeviceTab> DeviceTabs => pagerAdapter.DeviceTabs;
 
+        public string ActiveTabsString => pagerAdapter.GetActiveTabsString();
+
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
@@ -282,6 +284,7 @@ namespace EasySetDroid
                     var errorBody = rest.PostActiveTabs(payload, Device.ID).Result;
                     if (errorBody != null)
                         System.Diagnostics.Debug.WriteLine(errorBody);
+                    RunOnUiThread(() => progressDialog.Dismiss());
                 }));
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using Android.App;
 using Android.OS;
 using Android.Support.V7.Widget;
@@ -52,17 +53,31 @@ namespace EasySetDroid
             return codesFragment;
         }
 
-        
-
-        
+        protected Device _device;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             return inflater.Inflate(Resource.Layout.TorsariaCodesFragment, container, false);
         }
 
+        public override void OnActivityCreated(Bundle savedInstanceState)
+        {
+            base.OnActivityCreated(savedInstanceState);
+            _device = EasySetApp.Current.DeviceManager.GetDevice(Arguments.GetInt(EXTRA_ID, 0));
+        }
 
-        string GetRowTitleText(int type)
+        // Adds a section with the row "<title> (count)" that opens the codes list
+        protected void AddCodesSection(int type, Action openList)
+        {
+            var section = new SectionView(Activity, GetRowTitleText(type));
+            var listView = new DisclosureView(Activity, string.Format("{0} ({1})", GetRowTitleText(type), GetRecordsCount(_device, type)), false);
+            listView.SetDisclosureImage(Resource.Drawable.icon_disclosure_indicator, 22, 22);
+            listView.Click += (sender, e) => openList();
+            section.AddView(listView);
+            ((LinearLayout)View).AddView(section);
+        }
+
+        protected string GetRowTitleText(int type)
         {
             switch (type)
             {
@@ -77,7 +92,7 @@ namespace EasySetDroid
             }
         }
 
-        int GetRecordsCount(Device device, int type)
+        protected int GetRecordsCount(Device device, int type)
         {
             switch (type)
             {

@@ -135,16 +135,26 @@ namespace EasySetPhone
             }
         }
 
+        // A field's hint, or the hint of the text input layout around it.
         static string TextOf(View view)
         {
-            return view is EditText edit ? edit.Hint : (view as TextView)?.Text;
+            return view is EditText edit ? edit.Hint ?? (edit.Parent as TextInputLayout)?.Hint : (view as TextView)?.Text;
         }
 
-        // A view by its id name, or by its text (a field by its hint); the last one shown wins.
+        static string NameOf(View view)
+        {
+            return IdName(view.Id) ?? (view is EditText && view.Parent is TextInputLayout layout ? IdName(layout.Id) : null);
+        }
+
+        // A view by its id name, or by its text (a field by its hint); "name@n" picks the n-th of several.
         public static View Find(string wanted, Func<View, bool> accept)
         {
-            return Visible(Root()).Where(accept).LastOrDefault(v => Matches(IdName(v.Id), wanted) || Matches(TextOf(v), wanted)
-                || v is EditText e && Matches(e.Text, wanted));
+            var at = wanted.LastIndexOf('@');
+            var nth = at > 0 && int.TryParse(wanted.Substring(at + 1), out var n) ? n : 1;
+            if (at > 0 && nth != 1 || wanted.EndsWith("@1"))
+                wanted = wanted.Substring(0, at);
+            return Visible(Root()).Where(accept).Where(v => Matches(NameOf(v), wanted) || Matches(TextOf(v), wanted)
+                || v is EditText e && Matches(e.Text, wanted)).Skip(nth - 1).FirstOrDefault();
         }
 
         // A tap reaches the view or the nearest parent that handles it, or the list row it is in.
@@ -226,7 +236,7 @@ namespace EasySetPhone
                         sb.AppendLine(indent + "  " + (i + 1) + ". " + Line(rows.GetChildAt(i)));
                     return;
                 case EditText edit:
-                    sb.AppendLine(indent + tag + "<" + edit.Hint + "> " + edit.Text);
+                    sb.AppendLine(indent + tag + "<" + TextOf(edit) + "> " + edit.Text);
                     return;
                 case CompoundButton check:
                     sb.AppendLine(indent + tag + (check.Checked ? "[x] " : "[ ] ") + check.Text);
