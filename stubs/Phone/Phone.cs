@@ -263,7 +263,7 @@ namespace EasySetPhone
         // A row's texts on one line.
         static string Line(View row)
         {
-            return string.Join(" | ", Visible(row).Select(v => v is CompoundButton c ? (c.Checked ? "[x] " : "[ ] ") + c.Text : TextOf(v) is string s && v is EditText e ? "<" + s + "> " + e.Text : TextOf(v))
+            return string.Join(" | ", Visible(row).Select(v => v is CompoundButton c ? (c.Checked ? "[x] " : "[ ] ") + c.Text : v is CheckedTextView t ? (t.Checked ? "[x] " : "[ ] ") + t.Text : TextOf(v) is string s && v is EditText e ? "<" + s + "> " + e.Text : TextOf(v))
                 .Where(t => !string.IsNullOrWhiteSpace(t)));
         }
     }
