@@ -177,6 +177,8 @@ namespace EasySetDroid
                 RunOnUiThread(() =>
                 {
                     progressDialog.Dismiss();
+                    if (serverError)
+                        return;
                     SetupToolbar();
 
                     ISharedPreferences preference = PreferenceManager.GetDefaultSharedPreferences(this);

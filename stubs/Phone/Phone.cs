@@ -208,7 +208,7 @@ namespace EasySetPhone
                     sb.AppendLine("sms to " + sms.Destination + ": " + sms.Text);
                 _smsSeen = AndroidHost.SentSms.Count;
                 foreach (var error in AndroidHost.Errors)
-                    sb.AppendLine("error: " + error.Message);
+                    sb.AppendLine("error: " + error.GetType().Name + ": " + error.Message + " " + error.StackTrace?.Split('\n')[0].Trim());
                 return sb.ToString();
             });
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -43,26 +44,30 @@ namespace ServerConector
         {
             var result = new List<PostSettingsResponse>();
             foreach (var segment in segments)
-            {
-                var response = await Request(string.Format(ServerUrl.Settings, segment), deviceId, "*").GetAsync().ConfigureAwait(false);
-                result.Add(await ToSettingsResponse(deviceId, segment, response).ConfigureAwait(false));
-            }
+                result.Add(await SettingsCall(deviceId, segment, request => request.GetAsync()).ConfigureAwait(false));
             return result;
         }
 
-        public async Task<PostSettingsResponse> PostSettings(int deviceId, PostSettingsOperation operation)
+        public Task<PostSettingsResponse> PostSettings(int deviceId, PostSettingsOperation operation)
         {
-            var response = await Request(string.Format(ServerUrl.Settings, operation.UrlGroup), deviceId, "*")
-                .PostJsonAsync(operation.Data).ConfigureAwait(false);
-            return await ToSettingsResponse(deviceId, operation.UrlGroup, response).ConfigureAwait(false);
+            return SettingsCall(deviceId, operation.UrlGroup, request => request.PostJsonAsync(operation.Data));
         }
 
-        static async Task<PostSettingsResponse> ToSettingsResponse(int deviceId, string urlGroup, HttpResponseMessage response)
+        // One settings group's answer; a server that can't be reached answers with ResponseCode 0.
+        async Task<PostSettingsResponse> SettingsCall(int deviceId, string urlGroup, Func<IFlurlRequest, Task<HttpResponseMessage>> call)
         {
-            var result = new PostSettingsResponse { DeviceId = deviceId, UrlGroup = urlGroup, ResponseCode = (int)response.StatusCode };
-            if (response.IsSuccessStatusCode)
-                result.Data = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false))
-                    .Properties().ToDictionary(p => p.Name, p => (object)p.Value.ToString());
+            var result = new PostSettingsResponse { DeviceId = deviceId, UrlGroup = urlGroup };
+            try
+            {
+                var response = await call(Request(string.Format(ServerUrl.Settings, urlGroup), deviceId, "*")).ConfigureAwait(false);
+                result.ResponseCode = (int)response.StatusCode;
+                if (response.IsSuccessStatusCode)
+                    result.Data = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false))
+                        .Properties().ToDictionary(p => p.Name, p => (object)p.Value.ToString());
+            }
+            catch (FlurlHttpException)
+            {
+            }
             return result;
         }
 
@@ -112,9 +117,16 @@ namespace ServerConector
 
         public async Task<string> PostActiveTabs(string activeTabs, int deviceId)
         {
-            var response = await Request(ServerUrl.ActiveTabs, deviceId, "*")
-                .PostJsonAsync(new { active_tabs = activeTabs }).ConfigureAwait(false);
-            return response.IsSuccessStatusCode ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+            try
+            {
+                var response = await Request(ServerUrl.ActiveTabs, deviceId, "*")
+                    .PostJsonAsync(new { active_tabs = activeTabs }).ConfigureAwait(false);
+                return response.IsSuccessStatusCode ? null : await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+            }
+            catch (FlurlHttpException e)
+            {
+                return e.Message;
+            }
         }
 
         public async Task<bool> Put(PutRequestOperation operation)
