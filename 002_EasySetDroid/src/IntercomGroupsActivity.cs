@@ -79,7 +79,8 @@ namespace EasySetDroid
             {
                 var data = await new Rest(EasySetApp.Current.AuthToken).GetTableParameters<IntercomGroupJson>("/rest/dev_intercom_lcd/", Device.ID);
 
-                EasySetApp.Current.GroupManager.UpdateGroups(data);
+                if (data != null)
+                    EasySetApp.Current.GroupManager.UpdateGroups(data);
 
                 RunOnUiThread(() => 
                 {

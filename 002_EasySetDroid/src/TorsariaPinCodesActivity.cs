@@ -60,7 +60,7 @@ namespace EasySetDroid
 
             FindViewById<FloatingActionButton>(Resource.Id.fab_add_X).Click += delegate
             {
-                var code = EasySetApp.Current.PinCodeManager.GetFirstEmpty();
+                var code = new PincodesViewModel(EasySetApp.Current.PinCodeManager, _deviceId, _range).GetFirstEmpty();
                 if (code != null)
                 {
                     ShowCodeDialog(code.Id, false);
@@ -146,8 +146,10 @@ namespace EasySetDroid
                 var pinCodes = await rest.GetPincodes(_deviceId);
                 var spinCodes = await rest.GetPincodes(_deviceId, type: 2);
  
-                EasySetApp.Current.PinCodeManager.UpdatePinCodes(pinCodes, 1);
-                EasySetApp.Current.PinCodeManager.UpdatePinCodes(spinCodes, 2);
+                if (pinCodes != null)
+                    EasySetApp.Current.PinCodeManager.UpdatePinCodes(pinCodes, 1);
+                if (spinCodes != null)
+                    EasySetApp.Current.PinCodeManager.UpdatePinCodes(spinCodes, 2);
 
                 RunOnUiThread(() =>
                 {

@@ -50,7 +50,7 @@ namespace EasySetDroid
 
             FindViewById<FloatingActionButton>(Resource.Id.fab_add).Click += delegate
             {
-                var newCode = EasySetApp.Current.VideoPinCodeManager.GetFirstEmpty();
+                var newCode = new DeviceStorage.VideoPinCodesModel(EasySetApp.Current.VideoPinCodeManager, _deviceId, false).GetFirstEmpty();
                 if (newCode != null)
                 {
                     ShowCodeDialog(newCode.Id, false);
@@ -134,7 +134,8 @@ namespace EasySetDroid
             {
                 var pincodes = await new ServerConector.Rest(EasySetApp.Current.AuthToken).GetVideoCodes(_deviceId);
                 var device = EasySetApp.Current.DeviceManager.GetDevice(_deviceId);
-                EasySetApp.Current.VideoPinCodeManager.UpdatePinCodes(pincodes, device);
+                if (pincodes != null)
+                    EasySetApp.Current.VideoPinCodeManager.UpdatePinCodes(pincodes, device);
 
                 RunOnUiThread(() =>
                 {

@@ -1,6 +1,6 @@
 // The phone's part for running EasySet here: starts the app's [Application] class and launcher activity on the Android
 // stand-in, prints the screen as text (views with their ids and texts, list rows, tabs, menu, dialogs, toasts, sent SMS)
-// and carries out one command a line: tap, type, tab, menu, back, up.
+// and carries out one command a line: tap, hold, type, tab, menu, back, up.
 using System.Reflection;
 using System.Text;
 using Android.App;
@@ -67,12 +67,21 @@ namespace EasySetPhone
                     var view = Find(arg, v => v is TextView || v.Clickable || v.Id != View.NoId);
                     return view == null ? "nothing to tap: " + arg : Tap(view);
                 case "type":
-                    var split = arg.Split(' ', 2);
-                    var field = Find(split[0], v => v is EditText) as EditText;
+                    var split = arg.StartsWith("\"") && arg.IndexOf('"', 1) > 0
+                        ? new[] { arg.Substring(1, arg.IndexOf('"', 1) - 1), arg.Substring(arg.IndexOf('"', 1) + 1).TrimStart() }
+                        : arg.Split(' ', 2);
+                    var field = (split[0] == "*" ? Visible(Root()).OfType<EditText>().FirstOrDefault() : Find(split[0], v => v is EditText)) as EditText;
                     if (field == null)
                         return "no field: " + split[0];
                     field.Text = split.Length > 1 ? split[1] : "";
                     return null;
+                case "hold":
+                    for (var v = Find(arg, x => x is TextView || x.Id != View.NoId); v != null; v = v.Parent as View)
+                    {
+                        if (v.PerformLongClick())
+                            return null;
+                    }
+                    return "nothing to hold: " + arg;
                 case "tab":
                     var tabs = Visible(Root()).OfType<TabLayout>().FirstOrDefault();
                     var tab = tabs == null ? null : Enumerable.Range(0, tabs.TabCount).Select(tabs.GetTabAt)
@@ -96,7 +105,7 @@ namespace EasySetPhone
                 case "up":
                     return AndroidHost.Up() ? null : "no up";
                 default:
-                    return "commands: tap <id|text>, type <id|hint> <text>, tab <title>, menu <title>, back, up, quit";
+                    return "commands: tap <id|text>, hold <id|text>, type <id|hint|\"hint\"|*> <text>, tab <title>, menu <title>, back, up, quit";
             }
         }
 

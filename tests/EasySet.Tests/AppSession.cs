@@ -50,5 +50,11 @@ namespace EasySet.Tests
         {
             return Do("type userName installer", "type password " + password, "tap signIn");
         }
+
+        // Types into the shown dialog's text field (the app's entry dialogs give it no id or hint) and taps OK.
+        protected string Enter(string text)
+        {
+            return Do("type * " + text, "tap OK");
+        }
     }
 }
