@@ -257,6 +257,10 @@ namespace EasySetPhone
                     if (!string.IsNullOrEmpty(text.Text))
                         sb.AppendLine(indent + tag + text.Text);
                     return;
+                case ImageView _:
+                    if (id != null)
+                        sb.AppendLine(indent + tag + "(" + id + ")");
+                    return;
                 case ViewGroup group:
                     if (group.Clickable && !(group.Parent is AdapterView))
                     {

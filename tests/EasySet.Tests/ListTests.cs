@@ -91,6 +91,20 @@ namespace EasySet.Tests
         }
 
         [Fact]
+        public void ATorsariaCallerIdIsAddedWithItsOutputAndDeleted()
+        {
+            Open("Main gate GSW2", "tab Caller ID numbers", "tap Caller ID table (50)", "tap fab_add_X");
+            Fill("Phone number", "+37061111111", "User name", "Anna");
+            Assert.Contains("CID 1 | Anna | +37061111111", Do("tab Outputs", "tap Output 1", "menu Save"));
+            var clip = EasySetApp.Current.ClipsManager.GetAll(Gsw2).Single(c => c.PhoneNumber == "+37061111111");
+            Assert.Equal(("Anna", "1", true), (clip.Name, clip.Outputs, clip.Changed));
+
+            Assert.Contains("Delete this caller ID?", Do("hold Anna"));
+            Assert.DoesNotContain("Anna", Do("tap Yes"));
+            Assert.Equal(clip.Id, EasySetApp.Current.ClipsManager.GetFirstEmpty(Gsw2).Id);
+        }
+
+        [Fact]
         public void AnEditedIntercomGroupIsSavedToTheServer()
         {
             Open("Entrance Solo", "tap Intercom groups@2");
