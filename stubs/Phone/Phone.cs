@@ -1,6 +1,6 @@
 // The phone's part for running EasySet here: starts the app's [Application] class and launcher activity on the Android
 // stand-in, prints the screen as text (views with their ids and texts, list rows, tabs, menu, dialogs, toasts, sent SMS)
-// and carries out one command a line: tap, hold, type, tab, menu, back, up.
+// and carries out one command a line: tap, hold, type, set (a time or date picker), tab, menu, back, up.
 using System.Reflection;
 using System.Text;
 using Android.App;
@@ -75,6 +75,25 @@ namespace EasySetPhone
                         return "no field: " + split[0];
                     field.Text = split.Length > 1 ? split[1] : "";
                     return null;
+                case "set":
+                    var pick = arg.Split(' ', 2);
+                    var kind = pick[0].Split('@');
+                    var nthPicker = kind.Length > 1 ? int.Parse(kind[1]) : 1;
+                    var picker = Visible(Root()).Where(v => kind[0] == "time" ? v is TimePicker : v is DatePicker).Skip(nthPicker - 1).FirstOrDefault();
+                    if (picker == null || pick.Length < 2)
+                        return "no picker: " + pick[0];
+                    if (picker is TimePicker time)
+                    {
+                        var value = TimeSpan.Parse(pick[1]);
+                        time.Hour = value.Hours;
+                        time.Minute = value.Minutes;
+                    }
+                    else
+                    {
+                        var value = DateTime.Parse(pick[1], System.Globalization.CultureInfo.InvariantCulture);
+                        ((DatePicker)picker).UpdateDate(value.Year, value.Month - 1, value.Day);
+                    }
+                    return null;
                 case "hold":
                     for (var v = Find(arg, x => x is TextView || x.Id != View.NoId); v != null; v = v.Parent as View)
                     {
@@ -105,7 +124,7 @@ namespace EasySetPhone
                 case "up":
                     return AndroidHost.Up() ? null : "no up";
                 default:
-                    return "commands: tap <id|text>, hold <id|text>, type <id|hint|\"hint\"|*> <text>, tab <title>, menu <title>, back, up, quit";
+                    return "commands: tap <id|text>, hold <id|text>, set <time|date>[@n] <HH:mm|yyyy-MM-dd>, type <id|hint|\"hint\"|*> <text>, tab <title>, menu <title>, back, up, quit";
             }
         }
 
@@ -256,6 +275,12 @@ namespace EasySetPhone
                 case TextView text:
                     if (!string.IsNullOrEmpty(text.Text))
                         sb.AppendLine(indent + tag + text.Text);
+                    return;
+                case TimePicker time:
+                    sb.AppendLine(indent + tag + "(time " + time.Hour.ToString("00") + ":" + time.Minute.ToString("00") + ")");
+                    return;
+                case DatePicker date:
+                    sb.AppendLine(indent + tag + "(date " + date.DateTime.ToString("yyyy-MM-dd") + ")");
                     return;
                 case ImageView _:
                     if (id != null)

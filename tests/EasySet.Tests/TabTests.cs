@@ -66,6 +66,20 @@ namespace EasySet.Tests
             Assert.Equal(("+37061234567", true), (admin.PhoneNumber, admin.Changed));
         }
 
+        [Fact]
+        public void ATimeRangeIsAddedToItsDayAndAnOverlappingOneRefused()
+        {
+            var screen = Open("Garage GSW1", "tab Timer", "tap Monday", "tap Add time range", "set time 08:00", "set time@2 12:30", "tap OK");
+
+            Assert.Contains("Monday | 08:00 - 12:30", screen);
+            var timer = EasySetApp.Current.TimerManager.GetAll(Id("Garage GSW1")).Single(t => t.TimerFrom != null);
+            Assert.Equal(("08:00:00", "12:30:00", true), (timer.TimerFrom, timer.TimerTo, timer.Changed));
+
+            screen = Do("tap Monday", "tap Add time range", "set time 12:00", "set time@2 13:00", "tap OK");
+            Assert.Contains("toast: This time range overlaps another one", screen);
+            Assert.Single(EasySetApp.Current.TimerManager.GetAll(Id("Garage GSW1")), t => t.TimerFrom != null);
+        }
+
         [Theory]
         [InlineData("Warehouse Zeus", "Misc", "The calling code is not valid", "tap Credit check code", "type *123# 12*", "tap OK")]
         [InlineData("Warehouse Zeus", "IP settings", "The port must be between 0 and 65535", "tap Server port", "tap OK")]
