@@ -1,34 +1,23 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Android.OS;
-using Android.Support.V7.App;
-using Android.Support.V7.Widget;
-using Android.Views;
-using Android.Widget;
 using DeviceStorage;
-using I18NPortable;
 using ServerConector;
-using com.refractored.fab;
-using Toolbar = Android.Support.V7.Widget.Toolbar;
 
 namespace EasySetDroid
 {
     [Activity(Label = "Garage doors", Icon = "@drawable/icon", Theme = "@style/MainActivityTheme", MainLauncher = false, ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait)]
-    public class TorsariaSpinCodesActivity : AppCompatActivity
+    public class TorsariaSpinCodesActivity : CodeListActivity
     {
-        public const string EXTRA_ID = "deviceId";
-
-        static readonly string[] DialogOptions =
+        static readonly string[] Options =
         {
             TorsariaSpinCodeDialog.EXTRA_HIDE_OUTPUT, TorsariaSpinCodeDialog.EXTRA_SINGLE_OUTPUT, TorsariaSpinCodeDialog.EXTRA_HIDE_CONFIG_OPTIONS,
             TorsariaSpinCodeDialog.EXTRA_EXTENDED_CODES, TorsariaSpinCodeDialog.EXTRA_SHOW_HOTEL_ACCESS
         };
 
-        int _deviceId;
-        bool _extendedCodes;
-        RecyclerView _recyclerView;
         SPincodesViewModel _model;
 
         public static Intent CreateIntent(Context context, int deviceId, bool hideOutput, bool singleOutput, bool hideConfigOptions, bool extendedCodes, bool hotelAccess)
@@ -43,79 +32,23 @@ namespace EasySetDroid
             return intent;
         }
 
-        protected override void OnCreate(Bundle savedInstanceState)
+        protected override string TitleKey => "SpinCodes";
+        protected override Type DialogType => typeof(TorsariaSpinCodeDialog);
+        protected override int CodeType => TorsariaParameterDialog.TYPE_SPIN;
+        protected override RequestCodes RequestCode => RequestCodes.TorsariaSpinCode;
+        protected override string[] DialogOptions => Options;
+        protected override bool IsDataChanged => EasySetApp.Current.TempPinCodeManager.IsDataChanged(_deviceId);
+
+        protected override int? GetFirstEmptyId()
         {
-            base.OnCreate(savedInstanceState);
-
-            SetContentView(Resource.Layout.TorsariaPinCodesPage);
-            _deviceId = Intent.GetIntExtra(EXTRA_ID, 0);
-            _extendedCodes = Intent.GetBooleanExtra(TorsariaSpinCodeDialog.EXTRA_EXTENDED_CODES, false);
-            Title = "SpinCodes".Translate();
-
-            var toolbar = FindViewById<Toolbar>(Resource.Id.toolbar);
-            SetSupportActionBar(toolbar);
-            SupportActionBar.SetDisplayHomeAsUpEnabled(true);
-            SupportActionBar.SetHomeButtonEnabled(true);
-            SupportActionBar.SetDisplayShowTitleEnabled(true);
-
-            _recyclerView = FindViewById<RecyclerView>(Resource.Id.recyclerView);
-            _recyclerView.SetLayoutManager(new LinearLayoutManager(_recyclerView.Context));
-
-            if (!EasySetApp.Current.TempPinCodeManager.IsDataChanged(_deviceId))
-                FetchCodes();
-            else
-                SetAdapter();
-
-            FindViewById<FloatingActionButton>(Resource.Id.fab_add_X).Click += delegate
-            {
-                var code = _model?.GetFirstEmpty();
-                if (code != null)
-                {
-                    ShowCodeDialog(code.Id, false);
-                    return;
-                }
-                Toast.MakeText(this, "CodesFull".Translate(), ToastLength.Short).Show();
-            };
+            return _model?.GetFirstEmpty()?.Id;
         }
 
-        public override bool OnOptionsItemSelected(IMenuItem item)
-        {
-            if (item.ItemId == Android.Resource.Id.Home)
-            {
-                Finish();
-                return true;
-            }
-            return base.OnOptionsItemSelected(item);
-        }
-
-        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
-        {
-            base.OnActivityResult(requestCode, resultCode, data);
-            if (requestCode == (int)RequestCodes.TorsariaSpinCode && resultCode == Result.Ok)
-            {
-                SetAdapter();
-            }
-        }
-
-        public void ShowCodeDialog(int codeId, bool edit)
-        {
-            var intent = new Intent(this, typeof(TorsariaSpinCodeDialog));
-            intent.PutExtra(TorsariaParameterDialog.EXTRA_ID, _deviceId);
-            intent.PutExtra(TorsariaParameterDialog.EXTRA_CODE_ID, codeId);
-            intent.PutExtra(TorsariaParameterDialog.EXTRA_EDIT, edit);
-            intent.PutExtra(TorsariaParameterDialog.EXTRA_TYPE, TorsariaParameterDialog.TYPE_SPIN);
-            foreach (var option in DialogOptions)
-            {
-                intent.PutExtra(option, Intent.GetBooleanExtra(option, false));
-            }
-            StartActivityForResult(intent, (int)RequestCodes.TorsariaSpinCode);
-        }
-
-        void SetAdapter()
+        protected override IList<CodeListAdapter.Item> GetItems()
         {
             _model = new SPincodesViewModel(EasySetApp.Current.TempPinCodeManager, _deviceId, _extendedCodes);
             var codeType = _extendedCodes ? "PIN" : "SPIN";
-            var items = _model.ActiveCodes.Select(code => new CodeListAdapter.Item
+            return _model.ActiveCodes.Select(code => new CodeListAdapter.Item
             {
                 Id = code.Id,
                 Name = string.Format("{0} {1}", codeType, code.Position),
@@ -123,31 +56,19 @@ namespace EasySetDroid
                 Value = _model.GetCodeValueStr(code),
                 Notify = code.Notify
             }).ToList();
-            _recyclerView.SetAdapter(new CodeListAdapter(items, id => ShowCodeDialog(id, true), id =>
-            {
-                _model.ResetCode(_model.GetById(id));
-                SetAdapter();
-            }));
         }
 
-        void FetchCodes()
+        protected override void ResetCode(int codeId)
         {
-            var dlg = DialogHelper.CreateProgressDialog(this, "PleaseWait".Translate());
-            dlg.Show();
-            ThreadPool.QueueUserWorkItem(async t =>
-            {
-                var device = EasySetApp.Current.DeviceManager.GetDevice(_deviceId);
-                var table = FWUtils.HasExtendedPinsVpinsStructure(device) ? "/rest/dev_pin/" : "/rest/dev_pin_temp/";
-                var codes = await new Rest(EasySetApp.Current.AuthToken).GetTableParameters<TempPincodeJson>(table, _deviceId);
-                if (codes != null)
-                    EasySetApp.Current.TempPinCodeManager.UpdatePinCodes(codes, device);
+            _model.ResetCode(_model.GetById(codeId));
+        }
 
-                RunOnUiThread(() =>
-                {
-                    dlg.Dismiss();
-                    SetAdapter();
-                });
-            });
+        protected override async Task DownloadCodes(Device device)
+        {
+            var table = FWUtils.HasExtendedPinsVpinsStructure(device) ? "/rest/dev_pin/" : "/rest/dev_pin_temp/";
+            var codes = await new Rest(EasySetApp.Current.AuthToken).GetTableParameters<TempPincodeJson>(table, _deviceId);
+            if (codes != null)
+                EasySetApp.Current.TempPinCodeManager.UpdatePinCodes(codes, device);
         }
     }
 }
