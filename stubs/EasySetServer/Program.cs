@@ -36,6 +36,7 @@ namespace EasySetServer
 
             app.MapPost("/rest-auth/login/", async Task<IResult> (HttpContext ctx) => store.Login(await ReadJson(ctx.Request)));
             app.MapGet("/rest/devices/", (HttpContext ctx) => store.GetDevices(ctx));
+            app.MapPut("/rest/devices/{deviceId:int}/", async (HttpContext ctx, int deviceId) => store.PutDevice(ctx, deviceId, await ReadJson(ctx.Request)));
             app.MapGet("/rest/apn/", (HttpContext ctx) => store.GetApn(ctx));
             app.MapGet("/rest/settings/{group}/", (HttpContext ctx, string group) => store.GetSettings(ctx, group));
             app.MapPost("/rest/settings/{group}/", async (HttpContext ctx, string group) => store.PostSettings(ctx, group, await ReadJson(ctx.Request)));
@@ -228,6 +229,32 @@ namespace EasySetServer
                     list.Add(device.Value.DeepClone());
                 }
                 return Json(list);
+            }
+        }
+
+        // An own device's fields as the app sends them (phone number, name, type, APN, IMEI, description).
+        public IResult PutDevice(HttpContext ctx, int deviceId, RequestBody body)
+        {
+            lock (_lock)
+            {
+                if (!Authorize(ctx, out var account, out var error))
+                {
+                    return error;
+                }
+                if (!account.Devices.Contains(deviceId) || !_devices.TryGetValue(deviceId, out var device))
+                {
+                    return NotFound();
+                }
+                if (!body.Valid)
+                {
+                    return ParseError();
+                }
+                if (body.Json is not JsonObject values)
+                {
+                    return Json(new JsonObject { ["non_field_errors"] = new JsonArray("Invalid data. Expected a dictionary.") }, 400);
+                }
+                Merge(device, values);
+                return Json(device.DeepClone());
             }
         }
 

@@ -157,6 +157,15 @@ namespace EasySet.Tests
         }
 
         [Fact]
+        public void AnApnPickedOnTheIpSettingsTabReachesTheServersDeviceWithSync()
+        {
+            Open("Warehouse Zeus", "tab IP settings", "tap APN", "tap gprs.m2m");
+
+            Assert.Contains("toast: Operation complete", Do("menu Sync"));
+            Assert.Equal(2, (int)Stored("/rest/devices/").AsArray().Single(d => (int)d["id"] == Zeus)["apn"]);
+        }
+
+        [Fact]
         public void UpWithChangesAsksToSyncAndNoLeavesThemMarked()
         {
             Open("Courtyard Alba", "tab PIN codes", "tap PIN table 1 output", "tap Output 2");

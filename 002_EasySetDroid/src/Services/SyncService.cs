@@ -114,6 +114,11 @@ namespace EasySetDroid.Services
                             throw new InvalidOperationException(post.UrlGroup);
                         settings.UpdateFromResponse(new[] { response });
                     }
+                    var devices = EasySetApp.Current.DeviceManager;
+                    var device = devices.GetPendingDeviceJson(devices.GetDevice(deviceId).PhoneNumber);
+                    Report(false, true, "SendingTable".Translate(ServerUrl.Devices), device.ToString().Length);
+                    if (!await rest.PutDevice(deviceId, device))
+                        throw new InvalidOperationException(ServerUrl.Devices);
                 }
                 foreach (var manager in TableManagers)
                 {

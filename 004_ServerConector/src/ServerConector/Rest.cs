@@ -135,6 +135,12 @@ namespace ServerConector
             return response.IsSuccessStatusCode;
         }
 
+        public async Task<bool> PutDevice(int deviceId, JObject device)
+        {
+            var response = await Request(ServerUrl.Devices + deviceId + "/", null, "*").PutJsonAsync(device).ConfigureAwait(false);
+            return response.IsSuccessStatusCode;
+        }
+
         public async Task<bool> PutMultiple(PutMultipleRequestOperation operation)
         {
             var response = await Request(operation.Url, null, "*").PutJsonAsync(operation.Items).ConfigureAwait(false);
