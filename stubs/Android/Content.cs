@@ -222,22 +222,39 @@ namespace Android.Content
     {
         static readonly string[] ContactColumns = { "_id", "contact_id", "display_name", "has_phone_number", "data1" };
 
-        // This phone has no contacts: every query answers an empty cursor.
+        // The contacts provider over the phone's address book: the contacts, one contact by its uri, or their phone rows.
+        // A selection of the form "column = ?" keeps the rows holding its argument; other uris answer an empty cursor.
         public ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
         {
-            return new EmptyCursor(projection ?? ContactColumns);
+            var contacts = Android.Provider.ContactsContract.Contacts.ContentUri.ToString();
+            var text = uri.ToString();
+            var rows = Android.Provider.ContactsBook.All()
+                .Where(c => text == contacts || text == contacts + "/" + c.Id
+                    || text == Android.Provider.ContactsContract.CommonDataKinds.Phone.ContentUri.ToString() && c.Number != "")
+                .Select(c => new[] { c.Id.ToString(), c.Id.ToString(), c.Name, c.Number == "" ? "0" : "1", c.Number });
+            var where = selection?.Split('=', 2);
+            if (where != null && where.Length == 2 && where[1].Trim() == "?")
+            {
+                var column = Array.IndexOf(ContactColumns, where[0].Trim());
+                rows = rows.Where(r => column >= 0 && r[column] == selectionArgs[0]);
+            }
+            var columns = projection ?? ContactColumns;
+            return new ListCursor(columns, rows.Select(r => Array.ConvertAll(columns, c => Array.IndexOf(ContactColumns, c) is int i && i >= 0 ? r[i] : null)).ToList());
         }
 
-        sealed class EmptyCursor : Java.Lang.Object, ICursor
+        sealed class ListCursor : Java.Lang.Object, ICursor
         {
             readonly string[] _columns;
+            readonly List<string[]> _rows;
+            int _position = -1;
 
-            public EmptyCursor(string[] columns)
+            public ListCursor(string[] columns, List<string[]> rows)
             {
                 _columns = columns;
+                _rows = rows;
             }
 
-            public int Count => 0;
+            public int Count => _rows.Count;
             public int GetColumnIndex(string columnName) => Array.IndexOf(_columns, columnName);
 
             public int GetColumnIndexOrThrow(string columnName)
@@ -246,10 +263,19 @@ namespace Android.Content
                 return index >= 0 ? index : throw new ArgumentException($"column '{columnName}' does not exist");
             }
 
-            public string GetString(int columnIndex) => throw new InvalidOperationException("Index -1 requested, with a size of 0");
-            public bool MoveToFirst() => false;
-            public bool MoveToNext() => false;
+            public string GetString(int columnIndex) => _position >= 0 && _position < _rows.Count
+                ? _rows[_position][columnIndex]
+                : throw new InvalidOperationException($"Index {_position} requested, with a size of {_rows.Count}");
+
+            public bool MoveToFirst() => Move(0);
+            public bool MoveToNext() => Move(_position + 1);
             public void Close() { }
+
+            bool Move(int position)
+            {
+                _position = Math.Min(position, _rows.Count);
+                return _position < _rows.Count;
+            }
         }
     }
 }
@@ -439,6 +465,57 @@ namespace Android.Provider
                     public const string ContactId = "contact_id";
                 }
             }
+        }
+    }
+}
+
+namespace Android.Provider
+{
+    using Android.App;
+    using Android.Content;
+    using Android.Widget;
+
+    internal sealed record Contact(int Id, string Name, string Number);
+
+    // The phone's address book, kept as contacts.json in its data folder.
+    internal static class ContactsBook
+    {
+        static readonly object _gate = new object();
+        static string BookFile => Path.Combine(AndroidHost.DataDir, "contacts.json");
+
+        internal static List<Contact> All()
+        {
+            lock (_gate)
+            {
+                return File.Exists(BookFile) ? JsonSerializer.Deserialize<List<Contact>>(File.ReadAllText(BookFile)) : new List<Contact>();
+            }
+        }
+
+        internal static void Add(string name, string number)
+        {
+            lock (_gate)
+            {
+                var contacts = All();
+                contacts.Add(new Contact(contacts.Select(c => c.Id).DefaultIfEmpty(0).Max() + 1, name, number));
+                File.WriteAllText(BookFile, JsonSerializer.Serialize(contacts));
+            }
+        }
+    }
+
+    // The contacts app's pick screen: a tapped contact comes back as the pick's result, by its contact uri.
+    internal sealed class ContactPickerActivity : Activity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            Title = "Contacts";
+            var contacts = ContactsBook.All();
+            var list = new ListView(this) { Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItem1, contacts.Select(c => c.Name).ToList()) };
+            list.ItemClick += (sender, e) =>
+            {
+                SetResult(Result.Ok, new Intent { Data = Android.Net.Uri.Parse(ContactsContract.Contacts.ContentUri + "/" + contacts[e.Position].Id) });
+                Finish();
+            };
+            SetContentView(list);
         }
     }
 }

@@ -248,6 +248,11 @@ namespace Android.Runtime
             return Invoke(() => TopActivity?.OnOptionsItemSelected(new MenuItem(Android.Resource.Id.Home, null)) ?? false);
         }
 
+        // What the phone's user does outside the app's own views: turns a number wheel to an entry, drags a slider, adds a contact.
+        public static bool TurnWheel(Android.Widget.NumberPicker wheel, string entry) => Invoke(() => wheel.TurnTo(entry));
+        public static bool Drag(Android.Widget.SeekBar slider, int progress) => Invoke(() => slider.Drag(progress));
+        public static void AddContact(string name, string number) => Android.Provider.ContactsBook.Add(name, number);
+
         internal static bool IsUiThread => _thread != null && Thread.CurrentThread == _thread;
 
         // Runs on the UI thread later; inline when no host is running (views used on their own).
@@ -360,9 +365,14 @@ namespace Android.Runtime
             Post(() =>
             {
                 var type = intent.ComponentType;
+                if (type == null && intent.Action == Intent.ActionPick && intent.Data?.ToString() == Android.Provider.ContactsContract.Contacts.ContentUri.ToString()
+                    && Android.Provider.ContactsBook.All().Count > 0)
+                {
+                    type = typeof(Android.Provider.ContactPickerActivity);
+                }
                 if (type == null)
                 {
-                    // No activity answers an implicit intent here (there is no contacts app): the pick comes back cancelled.
+                    // No other activity answers an implicit intent here (nor a contacts pick with no contacts): it comes back cancelled.
                     if (caller == null || requestCode < 0)
                     {
                         throw new ActivityNotFoundException("No Activity found to handle " + intent);

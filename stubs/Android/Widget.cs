@@ -242,8 +242,22 @@ namespace Android.Widget
     {
         public SeekBar(Context context) : base(context) { }
         public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        bool _fromUser;
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
-        internal override void OnProgressRefresh() => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, false));
+        internal override void OnProgressRefresh() => ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, Progress, _fromUser));
+
+        // The user drags the thumb along the bar, from 0 to Max.
+        internal bool Drag(int progress)
+        {
+            if (progress < 0 || progress > Max)
+            {
+                return false;
+            }
+            _fromUser = true;
+            Progress = progress;
+            _fromUser = false;
+            return true;
+        }
 
         public class ProgressChangedEventArgs : EventArgs
         {
@@ -396,6 +410,20 @@ namespace Android.Widget
             {
                 Value = int.TryParse(typed, out var number) ? number : _min;
             }
+        }
+
+        // The user turns the wheel to the entry showing this text, whatever the field's focus.
+        internal bool TurnTo(string entry)
+        {
+            for (var value = _min; value <= _max; value++)
+            {
+                if (string.Equals(Display(value), entry, StringComparison.OrdinalIgnoreCase))
+                {
+                    Value = value;
+                    return true;
+                }
+            }
+            return false;
         }
 
         string Display(int value)

@@ -1,6 +1,7 @@
 // The phone's part for running EasySet here: starts the app's [Application] class and launcher activity on the Android
 // stand-in, prints the screen as text (views with their ids and texts, list rows, tabs, menu, dialogs, toasts, sent SMS)
-// and carries out one command a line: tap, hold, type, set (a time or date picker), tab, menu, back, up.
+// and carries out one command a line: tap, hold, type, set (a time or date picker, a number wheel, a slider), contact (adds
+// one to the phone's address book), tab, menu, back, up.
 using System.Reflection;
 using System.Text;
 using Android.App;
@@ -67,9 +68,7 @@ namespace EasySetPhone
                     var view = Find(arg, v => v is TextView || v.Clickable || v.Id != View.NoId);
                     return view == null ? "nothing to tap: " + arg : Tap(view);
                 case "type":
-                    var split = arg.StartsWith("\"") && arg.IndexOf('"', 1) > 0
-                        ? new[] { arg.Substring(1, arg.IndexOf('"', 1) - 1), arg.Substring(arg.IndexOf('"', 1) + 1).TrimStart() }
-                        : arg.Split(' ', 2);
+                    var split = Words(arg);
                     var field = (split[0] == "*" ? Visible(Root()).OfType<EditText>().FirstOrDefault() : Find(split[0], v => v is EditText)) as EditText;
                     if (field == null)
                         return "no field: " + split[0];
@@ -79,20 +78,32 @@ namespace EasySetPhone
                     var pick = arg.Split(' ', 2);
                     var kind = pick[0].Split('@');
                     var nthPicker = kind.Length > 1 ? int.Parse(kind[1]) : 1;
-                    var picker = Visible(Root()).Where(v => kind[0] == "time" ? v is TimePicker : v is DatePicker).Skip(nthPicker - 1).FirstOrDefault();
+                    var pickerType = kind[0] switch { "time" => typeof(TimePicker), "date" => typeof(DatePicker), "number" => typeof(NumberPicker), "slider" => typeof(SeekBar), _ => null };
+                    var picker = pickerType == null ? null : Visible(Root()).Where(pickerType.IsInstanceOfType).Skip(nthPicker - 1).FirstOrDefault();
                     if (picker == null || pick.Length < 2)
                         return "no picker: " + pick[0];
-                    if (picker is TimePicker time)
+                    switch (picker)
                     {
-                        var value = TimeSpan.Parse(pick[1]);
-                        time.Hour = value.Hours;
-                        time.Minute = value.Minutes;
+                        case TimePicker time:
+                            var value = TimeSpan.Parse(pick[1]);
+                            time.Hour = value.Hours;
+                            time.Minute = value.Minutes;
+                            return null;
+                        case DatePicker date:
+                            var day = DateTime.Parse(pick[1], System.Globalization.CultureInfo.InvariantCulture);
+                            date.UpdateDate(day.Year, day.Month - 1, day.Day);
+                            return null;
+                        case NumberPicker wheel:
+                            return AndroidHost.TurnWheel(wheel, pick[1]) ? null : "the wheel has no entry " + pick[1];
+                        default:
+                            var slider = (SeekBar)picker;
+                            return int.TryParse(pick[1], out var progress) && AndroidHost.Drag(slider, progress) ? null : "the slider goes from 0 to " + slider.Max;
                     }
-                    else
-                    {
-                        var value = DateTime.Parse(pick[1], System.Globalization.CultureInfo.InvariantCulture);
-                        ((DatePicker)picker).UpdateDate(value.Year, value.Month - 1, value.Day);
-                    }
+                case "contact":
+                    var entry = Words(arg);
+                    if (entry.Length < 2 || entry[1] == "")
+                        return "contact <name|\"name\"> <number>";
+                    AndroidHost.AddContact(entry[0], entry[1]);
                     return null;
                 case "hold":
                     for (var v = Find(arg, x => x is TextView || x.Id != View.NoId); v != null; v = v.Parent as View)
@@ -124,8 +135,16 @@ namespace EasySetPhone
                 case "up":
                     return AndroidHost.Up() ? null : "no up";
                 default:
-                    return "commands: tap <id|text>, hold <id|text>, set <time|date>[@n] <HH:mm|yyyy-MM-dd>, type <id|hint|\"hint\"|*> <text>, tab <title>, menu <title>, back, up, quit";
+                    return "commands: tap <id|text>, hold <id|text>, set <time|date|number|slider>[@n] <HH:mm|yyyy-MM-dd|entry|value>, contact <name|\"name\"> <number>, type <id|hint|\"hint\"|*> <text>, tab <title>, menu <title>, back, up, quit";
             }
+        }
+
+        // The first word (or words in quotes) and the rest.
+        static string[] Words(string arg)
+        {
+            return arg.StartsWith("\"") && arg.IndexOf('"', 1) > 0
+                ? new[] { arg.Substring(1, arg.IndexOf('"', 1) - 1), arg.Substring(arg.IndexOf('"', 1) + 1).TrimStart() }
+                : arg.Split(' ', 2);
         }
 
         static bool Matches(string text, string wanted)
