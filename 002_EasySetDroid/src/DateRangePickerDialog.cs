@@ -30,19 +30,9 @@ namespace EasySetDroid
             var startPicker = CreatePicker(Arguments.GetLong(EXTRA_START));
             var endPicker = CreatePicker(Arguments.GetLong(EXTRA_END));
 
-            var layout = new LinearLayout(Activity) { Orientation = Orientation.Vertical };
-            int marg = Activity.GetDpUnit(15);
-            layout.SetPadding(marg, 0, marg, 0);
-            layout.AddView(new TextView(Activity) { Text = "From".Translate() });
-            layout.AddView(startPicker);
-            layout.AddView(new TextView(Activity) { Text = "To".Translate() });
-            layout.AddView(endPicker);
-            var scroll = new ScrollView(Activity);
-            scroll.AddView(layout);
-
             return new Android.Support.V7.App.AlertDialog.Builder(Activity, Resource.Style.AlertControl)
                 .SetTitle("AccessDate".Translate())
-                .SetView(scroll)
+                .SetView(TimeRangePickerDialog.RangeView(Activity, startPicker, endPicker))
                 .SetPositiveButton("OK".Translate(), (s, e) =>
                 {
                     TimeRangeSet?.Invoke(this, new TimeRangeSetEventArgs { StartTime = startPicker.DateTime, EndTime = endPicker.DateTime });

@@ -1,6 +1,8 @@
 using System;
 using Android.App;
+using Android.Content;
 using Android.OS;
+using Android.Views;
 using Android.Widget;
 using I18NPortable;
 using DialogFragment = Android.Support.V4.App.DialogFragment;
@@ -32,19 +34,9 @@ namespace EasySetDroid
             var startPicker = new TimePicker(Activity) { Hour = start.Hour, Minute = start.Minute };
             var endPicker = new TimePicker(Activity) { Hour = end.Hour, Minute = end.Minute };
 
-            var layout = new LinearLayout(Activity) { Orientation = Orientation.Vertical };
-            int marg = Activity.GetDpUnit(15);
-            layout.SetPadding(marg, 0, marg, 0);
-            layout.AddView(new TextView(Activity) { Text = "From".Translate() });
-            layout.AddView(startPicker);
-            layout.AddView(new TextView(Activity) { Text = "To".Translate() });
-            layout.AddView(endPicker);
-            var scroll = new ScrollView(Activity);
-            scroll.AddView(layout);
-
             return new Android.Support.V7.App.AlertDialog.Builder(Activity, Resource.Style.AlertControl)
                 .SetTitle("AccessTime".Translate())
-                .SetView(scroll)
+                .SetView(RangeView(Activity, startPicker, endPicker))
                 .SetPositiveButton("OK".Translate(), (s, e) =>
                 {
                     TimeRangeSet?.Invoke(this, new TimeRangeSetEventArgs
@@ -55,6 +47,21 @@ namespace EasySetDroid
                 })
                 .SetNegativeButton("Cancel".Translate(), (s, e) => { })
                 .Create();
+        }
+
+        // The start picker under "From" and the end picker under "To", scrolled together.
+        internal static View RangeView(Context context, View startPicker, View endPicker)
+        {
+            var layout = new LinearLayout(context) { Orientation = Orientation.Vertical };
+            int marg = context.GetDpUnit(15);
+            layout.SetPadding(marg, 0, marg, 0);
+            layout.AddView(new TextView(context) { Text = "From".Translate() });
+            layout.AddView(startPicker);
+            layout.AddView(new TextView(context) { Text = "To".Translate() });
+            layout.AddView(endPicker);
+            var scroll = new ScrollView(context);
+            scroll.AddView(layout);
+            return scroll;
         }
     }
 }

@@ -447,6 +447,10 @@ namespace Android.Preferences
 
 namespace Android.Provider
 {
+    using Android.App;
+    using Android.Content;
+    using Android.Widget;
+
     public sealed class ContactsContract
     {
         public sealed class Contacts
@@ -467,13 +471,6 @@ namespace Android.Provider
             }
         }
     }
-}
-
-namespace Android.Provider
-{
-    using Android.App;
-    using Android.Content;
-    using Android.Widget;
 
     internal sealed record Contact(int Id, string Name, string Number);
 

@@ -251,7 +251,7 @@ namespace EasySetServer
                 }
                 if (body.Json is not JsonObject values)
                 {
-                    return Json(new JsonObject { ["non_field_errors"] = new JsonArray("Invalid data. Expected a dictionary.") }, 400);
+                    return NotADictionary();
                 }
                 Merge(device, values);
                 return Json(device.DeepClone());
@@ -300,7 +300,7 @@ namespace EasySetServer
                 }
                 if (body.Json is not JsonObject values)
                 {
-                    return Json(new JsonObject { ["non_field_errors"] = new JsonArray("Invalid data. Expected a dictionary.") }, 400);
+                    return NotADictionary();
                 }
 
                 var groups = _settings[deviceId];
@@ -416,7 +416,7 @@ namespace EasySetServer
                 }
                 if (body.Json is not JsonObject values)
                 {
-                    return Json(new JsonObject { ["non_field_errors"] = new JsonArray("Invalid data. Expected a dictionary.") }, 400);
+                    return NotADictionary();
                 }
                 Merge(row, values);
                 return Json(row.DeepClone());
@@ -449,7 +449,7 @@ namespace EasySetServer
                 {
                     if (item is not JsonObject values)
                     {
-                        return Json(new JsonObject { ["non_field_errors"] = new JsonArray("Invalid data. Expected a dictionary.") }, 400);
+                        return NotADictionary();
                     }
                     var row = FindRow(table, (int?)values["id"] ?? 0, account);
                     if (row == null)
@@ -628,6 +628,11 @@ namespace EasySetServer
         private static IResult NotFound()
         {
             return Json(new JsonObject { ["detail"] = "Not found." }, 404);
+        }
+
+        private static IResult NotADictionary()
+        {
+            return Json(new JsonObject { ["non_field_errors"] = new JsonArray("Invalid data. Expected a dictionary.") }, 400);
         }
 
         private static IResult ParseError()
