@@ -41,7 +41,7 @@ namespace DeviceStorage
                     apn.Domains = apnJson.Domains.Select(byte.Parse).ToArray();
                     newApns.Add(apn);
                 }
-                catch (ArgumentNullException)
+                catch (Exception ex) when (ex is ArgumentNullException || ex is FormatException || ex is OverflowException)
                 {
                     continue;
                 }

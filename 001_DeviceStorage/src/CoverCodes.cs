@@ -920,7 +920,7 @@ namespace DeviceStorage
             var holidaysStrList = _holidays.Value.Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var holiday in holidaysStrList)
             {
-                AddDate(DateTime.Parse(holiday, new CultureInfo("fr-FR")));
+                AddDate(DateTime.Parse(holiday + ".2000", new CultureInfo("fr-FR"))); // a leap year, so that 29.02 is read in any year
             }            
         }
     }

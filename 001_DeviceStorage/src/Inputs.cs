@@ -289,7 +289,7 @@ namespace DeviceStorage
 
         public string LabelId
         {
-            get => _inputLabelId.Value;
+            get => _inputLabelId?.Value;
             set
             {
                 value = new Regex("[^a-zA-Z0-9 ]").Replace(value, "");

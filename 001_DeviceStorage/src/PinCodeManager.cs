@@ -45,9 +45,9 @@ namespace DeviceStorage
             return firstParam != null ? true : false;
         }
 
-        public PinCode GetFirstEmpty()
+        public PinCode GetFirstEmpty(int deviceId)
         {
-            return repository.GetAll().FirstOrDefault(x => x.Pin == 0);
+            return GetAll(deviceId).FirstOrDefault(x => x.Pin == 0);
         }
 
         public void ResetAllChanged(int deviceId)

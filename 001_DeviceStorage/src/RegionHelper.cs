@@ -61,7 +61,7 @@ namespace DeviceStorage
 
         public static string FilterPhoneNumberString(string value)
         {
-            return Regex.Replace(value, @"[^Z0-9\+]", "");
+            return Regex.Replace(value, @"[^0-9\+]", "");
         }
 
         public static string ParseDateTime(string dtVal, string defaultVal)

@@ -103,6 +103,8 @@ namespace DeviceStorage
             }
             catch (Exception)
             {
+                db.Rollback();
+                throw;
             }
         }
 
@@ -123,6 +125,8 @@ namespace DeviceStorage
             }
             catch (Exception)
             {
+                db.Rollback();
+                throw;
             }
         }
     }

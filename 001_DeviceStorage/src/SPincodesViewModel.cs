@@ -13,7 +13,7 @@ namespace DeviceStorage
         
         public static string[] DaysOptions { get { return ParamsConstants.DaysOptions; } }
         public static string[] AccessModes { get { return AccessModeStateHelper.AccessModes; } }
-        public static string[] TimerModes { get; private set; }
+        public string[] TimerModes { get; }
         public bool ExtendedCodes { get; }
         public List<TemporaryPinCode> PinCodes { get; private set; }
         public List<TemporaryPinCode> ActiveCodes { get { return this.PinCodes.Where(x => x.Pin > 0).ToList(); } }

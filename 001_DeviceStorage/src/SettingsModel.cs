@@ -41,8 +41,9 @@ namespace DeviceStorage
         {
             int val = defaultVal;
 
-            if (property != null && int.TryParse(property.Value, out val))
+            if (property != null && int.TryParse(property.Value, out int parsed))
             {
+                val = parsed;
                 if ((max != null && max < val) ||
                     (minVal != null && minVal > val))
                     val = defaultVal;

@@ -59,9 +59,9 @@ namespace DeviceStorage
             return repository.Get(x => x.Id.Equals(codeId));
         }
 
-        public TemporaryPinCode GetFirstEmpty()
+        public TemporaryPinCode GetFirstEmpty(int deviceId)
         {
-            return repository.GetAll().FirstOrDefault(x => x.Pin == 0);
+            return GetAll(deviceId).FirstOrDefault(x => x.Pin == 0);
         }
 
         public IEnumerable<TemporaryPinCode> GetAll(int deviceId)

@@ -152,7 +152,7 @@ namespace DeviceStorage
             if (set)
             {
                 var digit = Regex.Match(value, @"^\d+(?=.*)").Value;
-                value = value.TrimStart('1', '2');
+                value = value.Substring(digit.Length);
                 value = FormatSharedOutputValue(module, value);
                 if (!string.IsNullOrEmpty(digit))
                 {

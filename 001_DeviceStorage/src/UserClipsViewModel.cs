@@ -147,6 +147,7 @@ namespace DeviceStorage
             clip.Notify = false;
             clip.SmsPermission = false;
             clip.Outputs = "1";
+            clip.Enabled = false;
             this.UpdateClip(clip);
         }
 
@@ -156,6 +157,7 @@ namespace DeviceStorage
             {
                 clip.PhoneNumber = null;
                 clip.Name = null;
+                clip.Enabled = false;
                 this.UpdateClip(clip);
             }
         }

@@ -60,9 +60,9 @@ namespace DeviceStorage
             return repository.Get(x => x.Id.Equals(codeId));
         }
 
-        public VideoPinCode GetFirstEmpty()
+        public VideoPinCode GetFirstEmpty(int deviceId)
         {
-            return repository.GetAll().FirstOrDefault(x => string.IsNullOrEmpty(x.Pin) || x.Pin.Equals("0"));
+            return GetAll(deviceId).FirstOrDefault(x => string.IsNullOrEmpty(x.Pin) || x.Pin.Equals("0"));
         }
 
         public IEnumerable<VideoPinCode> GetAll(int deviceId)

@@ -25,7 +25,7 @@ namespace DeviceStorage
 
 		public static string[] DaysOptions => ParamsConstants.DaysOptions;
 		public static string[] AccessModes => AccessModeStateHelper.AccessModes;
-		public static string[] TimerModes { get; private set; }
+		public string[] TimerModes { get; }
 
 		public void SetDaysSelected(VideoPinCode code, bool[] selectedDays)
 		{
@@ -344,7 +344,7 @@ namespace DeviceStorage
 		public void SetTimerStart(VideoPinCode code, DateTime value, int region)
 		{
 			string timeStr = null;
-			if (code.TimerMode == 1)
+			if (ExtendedCodes || code.TimerMode == 1)
 			{
 				timeStr = value.ToString("HH:mm");
 			}
@@ -384,7 +384,7 @@ namespace DeviceStorage
 		public void SetTimerEnd(VideoPinCode code, DateTime value, int region)
 		{
 			string timeStr = null;
-			if (code.TimerMode == 1)
+			if (ExtendedCodes || code.TimerMode == 1)
 			{
 				timeStr = value.ToString("HH:mm");
 			}

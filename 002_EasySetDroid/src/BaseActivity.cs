@@ -44,6 +44,7 @@ namespace EasySetDroid
         {
             ShowProgressDialog("WaitingForDeviceConnection".Translate(), false, abortButton: true);
 
+            UnregisterPogressReceiver();
             rcv = new SyncService.ProgressReceiver();
 
             RegisterReceiver(rcv, new IntentFilter("OP_PROGRESS"));
@@ -88,6 +89,8 @@ namespace EasySetDroid
 
         private void BindService(Intent intent)
         {
+            if (servConnection != null)
+                UnbindService(servConnection);
             servConnection = new SyncServiceConnection(null);
             BindService(intent, servConnection, default(Bind));
         }
@@ -124,9 +127,17 @@ namespace EasySetDroid
             if(rcv!=null)
             {
                 UnregisterReceiver(rcv);
+                rcv.Dispose();
+                rcv = null;
             }
+        }
 
-            rcv.Dispose();
+        protected override void OnDestroy()
+        {
+            UnregisterPogressReceiver();
+            if (servConnection != null)
+                UnbindService(servConnection);
+            base.OnDestroy();
         }
     }
 }

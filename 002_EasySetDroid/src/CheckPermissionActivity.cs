@@ -27,7 +27,7 @@ namespace EasySetDroid
 	public class CheckPermissionActivity : BaseActivity{
 
 		public const int REQUEST_CODE_ASK_PERMISSIONS = 123;
-		readonly string[] Permissions = new string[] { Manifest.Permission.ReadContacts};
+		readonly string[] Permissions = new string[] { Manifest.Permission.ReadContacts, Manifest.Permission.SendSms };
 
 		protected void CheckPermissions()
 		{

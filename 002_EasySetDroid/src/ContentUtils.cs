@@ -18,11 +18,13 @@ namespace EasySetDroid
         public static string[] GetContacts(Context applicationContext)
         {
             var lst = new List<string>();
-            var c = applicationContext.ContentResolver.Query(ContactsContract.CommonDataKinds.Phone.ContentUri, null, null, null, null);
-            while (c.MoveToNext())
+            using (var c = applicationContext.ContentResolver.Query(ContactsContract.CommonDataKinds.Phone.ContentUri, null, null, null, null))
             {
-                var phoneNumber = c.GetString(c.GetColumnIndex("data1"));
-                lst.Add(phoneNumber);
+                while (c.MoveToNext())
+                {
+                    var phoneNumber = c.GetString(c.GetColumnIndex("data1"));
+                    lst.Add(phoneNumber);
+                }
             }
             return lst.ToArray();
         }
@@ -31,10 +33,8 @@ namespace EasySetDroid
         {
             System.Threading.ThreadPool.QueueUserWorkItem(state => { 
             
-            ContactsFetched = callBack;
-
             var contacts = GetContacts(context);
-            ContactsFetched?.Invoke(contacts);
+            callBack?.Invoke(contacts);
                 
             });
         }
@@ -62,6 +62,7 @@ namespace EasySetDroid
                     phones.MoveToFirst();
 
                     phoneNumber = phones.GetString(phones.GetColumnIndex("data1"));
+                    phones.Close();
                 }
             }
 

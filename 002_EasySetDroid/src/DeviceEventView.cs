@@ -62,6 +62,7 @@ namespace EasySetDroid
 		// This constructor is used when the class is built from xml
 		public DeviceEventView (Context context, IAttributeSet attrs) : base (context, attrs, 0)
 		{
+			SetupChildren ();
 		}
 
 		// Another constructor to handle the default style

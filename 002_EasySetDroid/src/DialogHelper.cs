@@ -152,7 +152,7 @@ namespace EasySetDroid
                     valid = true;
                 else if (val.Equals("*#") || val.Equals("*") || val.Equals("#"))
                     valid = true;
-                else if (System.Text.RegularExpressions.Regex.IsMatch(val, @"(?<=[*])\d{1,}|$(?=[#])")) // Regex valid
+                else if (System.Text.RegularExpressions.Regex.IsMatch(val, @"^\*\d+(\*\d+)*#?$")) // Regex valid
                     valid = true;
 
                 if (valid)

@@ -336,7 +336,7 @@ namespace EasySetDroid
             {
                 if (position < _sectionIndexes[i])
                 {
-                    return i;
+                    return i - 1;
                 }
             }
 

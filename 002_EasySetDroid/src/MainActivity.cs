@@ -127,6 +127,7 @@ namespace EasySetDroid
             if (!NetworkUtils.IsNetworkAvailable(this))
             {
                 Toast.MakeText(this, "NoNetworkConnection".Translate(), ToastLength.Short).Show();
+                SetupToolbar();
                 return;
             }
             ShowProgressDialog(string.Empty, false);
@@ -285,7 +286,10 @@ namespace EasySetDroid
                     var rest = new Rest(EasySetApp.Current.AuthToken);
                     var errorBody = rest.PostActiveTabs(payload, Device.ID).Result;
                     if (errorBody != null)
+                    {
                         System.Diagnostics.Debug.WriteLine(errorBody);
+                        RunOnUiThread(() => Toast.MakeText(this, "SyncFailed".Translate(errorBody), ToastLength.Long).Show());
+                    }
                     RunOnUiThread(() => progressDialog.Dismiss());
                 }));
             }

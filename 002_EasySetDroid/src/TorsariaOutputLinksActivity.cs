@@ -40,7 +40,8 @@ namespace EasySetDroid
       SetContentView(Resource.Layout.TorsariaLinks);
       Title = "ModuleName".Translate(_module) + " / " + "InputNumber".Translate(_input);
       SetupToolBar();
-      AddContentFragment();
+      if (savedInstanceState == null)
+        AddContentFragment();
     }
 
 

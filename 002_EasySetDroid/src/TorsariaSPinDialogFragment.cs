@@ -142,7 +142,7 @@ namespace EasySetDroid {
             };
             section.AddView(_timerModeView = new RightAlignedValueView(this.Activity, "TimerMode".Translate(), _model.GetTimerModeStr(_code), true) { GravityRight = true });
             _timerModeView.Click += (sender, e) => {
-                DialogHelper.SingleChoiceDialog(Activity, "TimerMode".Translate(), SPincodesViewModel.TimerModes, _model.GetTimerModeIdx(_code), (val) => {
+                DialogHelper.SingleChoiceDialog(Activity, "TimerMode".Translate(), _model.TimerModes, _model.GetTimerModeIdx(_code), (val) => {
                     _model.SetTimerMode(_code, val);
                     _timerModeView.Value = _model.GetTimerModeStr(_code);
                     _timerView.Value = _model.GetAccessTimeStr(_code);

@@ -121,7 +121,7 @@ namespace EasySetDroid
 
         void ResetParameters() { 
          
-            var dlg = DialogHelper.CreateProgressDialog(this, "PleaaseWait".Translate(), "", true, null);
+            var dlg = DialogHelper.CreateProgressDialog(this, "PleaseWait".Translate(), "", true, null);
             dlg.Show();
             ThreadPool.QueueUserWorkItem( t => {
 

@@ -163,7 +163,7 @@ namespace EasySetDroid
             {
                 if (position < _sectionIndexes[i])
                 {
-                    return i;
+                    return i - 1;
                 }
             }
             return _sectionIndexes.Length - 1;

@@ -160,7 +160,7 @@ namespace EasySetDroid
 			_timerModeView.Click += (sender, e) =>
 			{
 				DialogHelper.SingleChoiceDialog(Activity, "TimerMode".Translate(), 
-					DeviceStorage.VideoPinCodesModel.TimerModes, _model.GetTimerModeIdx(_code), (val) =>
+					_model.TimerModes, _model.GetTimerModeIdx(_code), (val) =>
 					{
 						_model.SetTimerMode(_code, val);
 						_timerModeView.Value = _model.GetTimerModeStr(_code);

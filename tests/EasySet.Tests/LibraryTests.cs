@@ -89,13 +89,83 @@ namespace EasySet.Tests
         public void AnAdminEditIsPutToItsDevice()
         {
             var admins = new AdministratorManager(_db);
-            admins.UpdateAdministrators(new[] { new AdminJson { Id = 41, DeviceId = DeviceId, Position = 1, PhoneNumber = "" } });
+            admins.UpdateAdministrators(new[] { new AdminJson { Id = 41, DeviceId = DeviceId, Position = 1, PhoneNumber = "", Input3 = true } });
             new SingleAdminModel(admins, DeviceId, 1) { PhoneNumber = "+37060000009" };
 
             var put = Assert.Single(admins.GetPutOperations(DeviceId));
             Assert.Equal("/rest/dev_admin/41/?device=7", put.Url);
             Assert.Equal("+37060000009", ((AdminJson)put.JsonData).PhoneNumber);
             Assert.Single(Assert.Single(admins.GetPutMultipleOperations(DeviceId)).Items);
+            Assert.True(((AdminJson)Assert.Single(admins.GetJsonObjList(DeviceId))).Input3);
+        }
+
+        [Fact]
+        public void UnsetOrMissingSettingsReadAsTheirDefaults()
+        {
+            var settings = SettingsWith("formintercom_tab1", new Dictionary<string, object> { ["sis-mic"] = "" });
+
+            Assert.Equal(15, new IntercomSettingsModel(settings, DeviceId, 0, false).MicrophoneLevel);
+            Assert.Null(new InputsViewModel(settings, DeviceId, 2, false, false, true).GetInputLabelId(1));
+        }
+
+        [Fact]
+        public void AHolidayOnTheTwentyNinthOfFebruaryIsLoadedInAnyYear()
+        {
+            var settings = SettingsWith("formtimer_tab1", new Dictionary<string, object> { ["stt1-h1day"] = "29.02,01.05" });
+
+            Assert.Equal(new[] { "29.02", "01.05" }, new TimerHolidayModel(settings, DeviceId, 1).HolidaysStr);
+        }
+
+        [Fact]
+        public void AnApnWithABadDomainIsSkippedAndTheOthersAreStored()
+        {
+            var apns = new ApnManager(_db);
+            apns.UpdateApns(new[] { new ApnJson { Id = 1, Name = "internet", Domains = new[] { "1", "2" } }, new ApnJson { Id = 2, Name = "bad", Domains = new[] { "300" } } });
+
+            Assert.Equal("internet", Assert.Single(apns.GetApns()).Name);
+        }
+
+        [Fact]
+        public void AFailedBatchInsertIsRolledBackAndThrown()
+        {
+            _db.CreateTable<Device>();
+            var device = new Device { ID = DeviceId };
+
+            Assert.ThrowsAny<SQLiteException>(() => new Repository<Device>(_db).InsertAll(new[] { device, device }));
+            Assert.False(_db.IsInTransaction);
+        }
+
+        [Fact]
+        public void APendingOperationMarkedFinishedIsReadBackFinished()
+        {
+            var operations = new PendingOperationManager(_db);
+            operations.Save(DeviceId, 3);
+            operations.Update(DeviceId, true);
+
+            Assert.True(operations.Get().Finished);
+        }
+
+        [Fact]
+        public void TheFirstEmptySPinSlotIsTheDevicesOwn()
+        {
+            var spins = new TempPinCodeManager(_db);
+            spins.UpdatePinCodes(new[] { new TempPincodeJson { Id = 1, DeviceId = 8, Position = 1, Pin = "0" } }, new Device { Type = 5, FirmWare = "4.0.0" });
+            spins.UpdatePinCodes(new[] { new TempPincodeJson { Id = 2, DeviceId = DeviceId, Position = 1, Pin = "0" } }, new Device { Type = 5, FirmWare = "4.0.0" });
+
+            Assert.Equal(2, spins.GetFirstEmpty(DeviceId).Id);
+        }
+
+        [Fact]
+        public void AnExtendedVpinsAccessTimeIsSetAsHoursInEitherRegion()
+        {
+            var vpins = new VideoPinCodeManager(_db);
+            vpins.UpdatePinCodes(new[] { new VideoPincodeJson { Id = 1, DeviceId = DeviceId, Position = 1, Pin = "1234", TimerMode = 0 } }, new Device { Type = 5, FirmWare = "4.0.0" });
+            var model = new VideoPinCodesModel(vpins, DeviceId, true);
+            var code = model.PinCodes[0];
+            model.SetTimerStart(code, DateTime.Today.AddHours(8.5), 1);
+            model.SetTimerEnd(code, DateTime.Today.AddHours(17), 1);
+
+            Assert.Equal("08:30 to 17:00", model.GetAccessTimeStr(code, 1));
         }
 
         [Fact]

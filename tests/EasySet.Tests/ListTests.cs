@@ -1,6 +1,9 @@
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using Android.Runtime;
+using Android.Widget;
 using EasySetDroid;
+using EasySetPhone;
 using Xunit;
 
 namespace EasySet.Tests
@@ -127,6 +130,19 @@ namespace EasySet.Tests
             Assert.Contains("Main unit | Output 1 | [ ]  | Output 2 | [x]", Do("up", "tap Output links@2"));
 
             AssertChanged(Gsw2, ("sexiowisb-wim", "1"), ("sexioib_2-oll", "2A3"), ("sexioib_2-all", "3"));
+
+            // A module output linked first keeps the stored value's leading digit once.
+            Do("up", "tap Output links@1", "tap Output 3");
+            AssertChanged(Gsw2, ("sexioib_1-oll", "0A3"));
+        }
+
+        [Fact]
+        public void TheFastScrollerShowsTheSectionARowStandsIn()
+        {
+            Open("Garage GSW1", "tab Caller ID numbers", "tap Caller ID table");
+            var sections = AndroidHost.Invoke(() => (ISectionIndexer)((ListView)Phone.Find("lv", v => v is ListView)).Adapter);
+
+            Assert.Equal(new[] { 0, 0, 1, 1 }, AndroidHost.Invoke(() => new[] { 0, 49, 50, 99 }.Select(sections.GetSectionForPosition).ToArray()));
         }
 
         [Fact]

@@ -174,7 +174,7 @@ namespace EasySetDroid.Fragments
                     DialogHelper.TextEntryDialog(Activity, "AddHoliday".Translate(), "", "dd.MM", (string val) =>
                     {
                         DateTime date;
-                        if (!DateTime.TryParseExact(val, new[] { "d.M", "dd.MM" }, new CultureInfo("fr-FR"), DateTimeStyles.None, out date))
+                        if (!DateTime.TryParseExact(val + ".2000", new[] { "d.M.yyyy", "dd.MM.yyyy" }, new CultureInfo("fr-FR"), DateTimeStyles.None, out date)) // the holidays' leap year
                         {
                             Toast.MakeText(Activity, "HolidayNotValid".Translate(), ToastLength.Short).Show();
                             return;

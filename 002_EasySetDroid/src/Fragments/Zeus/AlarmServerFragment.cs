@@ -168,17 +168,27 @@ namespace EasySetDroid.Fragments.Zeus
             var progress = showDialog ? DialogHelper.CreateProgressDialog(Activity, "PleaseWait".Translate()) : null;
             progress?.Show();
 
+            var activity = Activity;
             ThreadPool.QueueUserWorkItem(async state =>
             {
-                var apns = await new Rest(EasySetApp.Current.AuthToken).GetApns();
-                if (apns != null)
+                try
                 {
-                    EasySetApp.Current.ApnManager.UpdateApns(apns);
+                    var apns = await new Rest(EasySetApp.Current.AuthToken).GetApns();
+                    if (apns != null)
+                    {
+                        EasySetApp.Current.ApnManager.UpdateApns(apns);
+                    }
+                }
+                catch (Exception)
+                {
+                    // The stored list stays; an empty one is told below
                 }
 
-                Activity.RunOnUiThread(() =>
+                activity.RunOnUiThread(() =>
                 {
                     progress?.Dismiss();
+                    if (Activity == null)
+                        return;
                     apnView.Value = ApnStr;
                     if (!showDialog)
                         return;
