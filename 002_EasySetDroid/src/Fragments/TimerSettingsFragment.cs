@@ -174,7 +174,7 @@ namespace EasySetDroid.Fragments
                     DialogHelper.TextEntryDialog(Activity, "AddHoliday".Translate(), "", "dd.MM", (string val) =>
                     {
                         DateTime date;
-                        if (!DateTime.TryParseExact(val + ".2000", new[] { "d.M.yyyy", "dd.MM.yyyy" }, new CultureInfo("fr-FR"), DateTimeStyles.None, out date)) // the holidays' leap year
+                        if (!DateTime.TryParseExact(val + ".2000", new[] { "d.M.yyyy", "dd.MM.yyyy" }, new CultureInfo("fr-FR"), DateTimeStyles.None, out date)) // in a leap year, as TimerHolidayModel reads the stored ones
                         {
                             Toast.MakeText(Activity, "HolidayNotValid".Translate(), ToastLength.Short).Show();
                             return;
