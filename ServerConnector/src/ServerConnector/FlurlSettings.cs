@@ -9,8 +9,8 @@ namespace ServerConnector
 		public FlurlSettings()
 		{
 			FlurlHttp.Configure(settings => {
-			    settings.AfterCall += (obj) => {
-					var headers = obj.FlurlRequest.Headers;
+			    settings.AfterCall += (call) => {
+					var headers = call.FlurlRequest.Headers;
 					foreach (var header in headers)
 						Debug.WriteLine("{0}:{1}", header.Key, header.Value);
 			    };

@@ -10,7 +10,7 @@ namespace ServerConnector
 		{
 			var jObject = JObject.Parse(content);
 			var result = new LoginJson();
-			result.Token = (jObject["key"] as JValue)?.Value<string>() ?? null;
+			result.Token = (jObject["key"] as JValue)?.Value<string>();
 			if (result.Token != null)
 				return result;
 
