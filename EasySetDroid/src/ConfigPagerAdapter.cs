@@ -226,7 +226,7 @@ namespace EasySetDroid
                     AddFragment(VideoCodesFragment.NewInstance(device.ID, 2), VIDEO_CODES, "video", VideoCodesActive);
                 }
             }
-            AddFragment(Fragments.Solo.DigitalInteraceFragment.NewInstance(device.ID, true, true), DIGITAL, "digin", DigitalInterfaceActive);
+            AddFragment(Fragments.Solo.DigitalInterfaceFragment.NewInstance(device.ID, true, true), DIGITAL, "digin", DigitalInterfaceActive);
             if (!string.IsNullOrEmpty(device.TorsariaModules) && device.TorsariaModules != "NONE")
             {
                 AddFragment(Fragments.Gsw.TorsariaModulesFragment.NewInstance(device.ID, device.TorsariaModules), "TORSARIA", "torsaria", TorsariaActive);
@@ -301,7 +301,7 @@ namespace EasySetDroid
             AddFragment(Fragments.Solo.OutputsFragment.NewInstance(device.ID, 1, 1), OUTPUTS, "outpt", OutputsActive);
             if (hasPowerSupplyModule)
             {
-                AddFragment(Fragments.Solo.DigitalInteraceFragment.NewInstance(device.ID, true, false), DIGITAL, "digin", DigitalInterfaceActive);
+                AddFragment(Fragments.Solo.DigitalInterfaceFragment.NewInstance(device.ID, true, false), DIGITAL, "digin", DigitalInterfaceActive);
             }
             AddFragment(Fragments.AdministratorsFragment.NewInstance(device.ID), ADMINISTRATORS, "admin", AdminsActive);
             AddFragment(MiscViewFragment.NewInstance(device.ID), MISC, "miscc", MiscActive);
@@ -355,7 +355,7 @@ namespace EasySetDroid
             AddFragment(Fragments.Gsw.UsersFragment.NewInstance(device.ID, 1, device.UsersCount), CID, "users", UsersActive);
             AddFragment(Fragments.Solo.InputsFragment.NewInstance(device.ID, 1, false), INPUTS, "input", InputsActive);
             AddFragment(Fragments.Solo.OutputsFragment.NewInstance(device.ID, 1, 1), OUTPUTS, "outpt", OutputsActive);
-            AddFragment(Fragments.Solo.DigitalInteraceFragment.NewInstance(device.ID, true, false), DIGITAL, "digin", DigitalInterfaceActive);
+            AddFragment(Fragments.Solo.DigitalInterfaceFragment.NewInstance(device.ID, true, false), DIGITAL, "digin", DigitalInterfaceActive);
             AddFragment(Fragments.AdministratorsFragment.NewInstance(device.ID), ADMINISTRATORS, "admin", AdminsActive);
             AddFragment(MiscViewFragment.NewInstance(device.ID), MISC, "miscc", MiscActive);
             if (device.SupportsTimer)
@@ -404,7 +404,7 @@ namespace EasySetDroid
             AddFragment(Fragments.Gsw.UsersFragment.NewInstance(device.ID, 2, device.UsersCount), CID, "users", UsersActive);
             AddFragment(Fragments.Solo.InputsFragment.NewInstance(device.ID, 2, true), INPUTS, "input", InputsActive);
             AddFragment(Fragments.Solo.OutputsFragment.NewInstance(device.ID, 2, 2), OUTPUTS, "outpt", OutputsActive);
-            AddFragment(Fragments.Solo.DigitalInteraceFragment.NewInstance(device.ID, true, true), DIGITAL, "digin", DigitalInterfaceActive);
+            AddFragment(Fragments.Solo.DigitalInterfaceFragment.NewInstance(device.ID, true, true), DIGITAL, "digin", DigitalInterfaceActive);
             AddFragment(Fragments.AdministratorsFragment.NewInstance(device.ID), ADMINISTRATORS, "admin", AdminsActive);
             AddFragment(MiscViewFragment.NewInstance(device.ID), MISC, "miscc", MiscActive);
             if (device.SupportsTimer)
@@ -454,7 +454,7 @@ namespace EasySetDroid
             AddFragment(Fragments.Gsw.UsersFragment.NewInstance(device.ID, 2, device.UsersCount), CID, "users", UsersActive);
             AddFragment(Fragments.Solo.InputsFragment.NewInstance(device.ID, 2, true), INPUTS, "input", InputsActive);
             AddFragment(Fragments.Solo.OutputsFragment.NewInstance(device.ID, 2, 2), OUTPUTS, "outpt", OutputsActive);
-            AddFragment(Fragments.Solo.DigitalInteraceFragment.NewInstance(device.ID, false, true), DIGITAL, "digin", DigitalInterfaceActive);
+            AddFragment(Fragments.Solo.DigitalInterfaceFragment.NewInstance(device.ID, false, true), DIGITAL, "digin", DigitalInterfaceActive);
             AddFragment(Fragments.AdministratorsFragment.NewInstance(device.ID), ADMINISTRATORS, "admin", AdminsActive);
             AddFragment(MiscViewFragment.NewInstance(device.ID), MISC, "miscc", MiscActive);
             if (device.SupportsTimer)

@@ -5,7 +5,7 @@ using DeviceStorage;
 using I18NPortable;
 namespace EasySetDroid.Fragments.Solo
 {
-    public class DigitalInteraceFragment : Android.Support.V4.App.Fragment
+    public class DigitalInterfaceFragment : Android.Support.V4.App.Fragment
     {
         DigitalInterfaceViewModel _vm;
 
@@ -21,9 +21,9 @@ namespace EasySetDroid.Fragments.Solo
         Device device;
         int outputsCount;
 
-        public static DigitalInteraceFragment NewInstance(int deviceId, bool showInput, bool showOutput)
+        public static DigitalInterfaceFragment NewInstance(int deviceId, bool showInput, bool showOutput)
         {
-            var f = new DigitalInteraceFragment();
+            var f = new DigitalInterfaceFragment();
             var args = new Bundle();
             args.PutInt(EXTRA_ID, deviceId);
             args.PutBoolean(EXTRA_SHOW_IN, showInput);
