@@ -48,14 +48,14 @@ namespace EasySetDroid
       _model = new AdminNotificationModel(EasySetApp.Current.SettingsManager, _deviceId, _input, _module);
       for (int i = 0; i < _model.Data.Count; i++)
       {
-        CheckboxView mv = new CheckboxView(this, "Administrator".Translate(i + 1), _model.Data[i].Notification,
-                                           i < _model.Data.Count - 1);
-        mv.Tag = i;
-        mv.CheckedChanged += (val) =>
+        CheckboxView checkboxView = new CheckboxView(this, "Administrator".Translate(i + 1), _model.Data[i].Notification,
+                                                     i < _model.Data.Count - 1);
+        checkboxView.Tag = i;
+        checkboxView.CheckedChanged += (val) =>
         {
-          _model.Data[(int) mv.Tag].Notification = val;
+          _model.Data[(int) checkboxView.Tag].Notification = val;
         };
-        sectionView.AddView(mv);
+        sectionView.AddView(checkboxView);
       }
       mainLayout.AddView(sectionView);
     }
@@ -154,38 +154,38 @@ namespace EasySetDroid
 
       private void SetSharedAdminData(int adminNumber, bool set)
       {
-        var tmp = _data.Value;
+        var newValue = _data.Value;
         if (set)
         {
-          tmp = FormatSharedAdminValue(adminNumber, tmp);
+          newValue = FormatSharedAdminValue(adminNumber, newValue);
         }
         else
         {
-          tmp = tmp.Replace(adminNumber.ToString(), "");
+          newValue = newValue.Replace(adminNumber.ToString(), "");
         }
-        SetStringProperty(_data, tmp);
+        SetStringProperty(_data, newValue);
       }
 
       private string FormatSharedAdminValue(int adminNumber, string currentValue)
       {
         currentValue = currentValue.Replace("0", "");
-        var tmp = adminNumber.ToString();
+        var adminDigit = adminNumber.ToString();
         if (string.IsNullOrEmpty(currentValue))
         {
-          currentValue = tmp;
+          currentValue = adminDigit;
           return currentValue;
         }
-        if (!currentValue.Contains(tmp))
+        if (!currentValue.Contains(adminDigit))
         {
           for(var i = 0; i < currentValue.Length; i++)
           {
-            if (string.Compare(tmp, 0, currentValue, i, 1) < 0)
+            if (string.Compare(adminDigit, 0, currentValue, i, 1) < 0)
             {
-              currentValue = currentValue.Insert(i, tmp);
+              currentValue = currentValue.Insert(i, adminDigit);
               return currentValue;
             }
           }
-          currentValue += tmp;
+          currentValue += adminDigit;
         }
         return currentValue;
       }
