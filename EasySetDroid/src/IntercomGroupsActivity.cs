@@ -101,13 +101,13 @@ namespace EasySetDroid
 
                 switch (callNumber)
                 {
-                    case 2011:
+                    case (int)RequestCodes.GroupCallNumber1:
                         value = _selectedGroup.Phone1;
                         break;
-                    case 2012:
+                    case (int)RequestCodes.GroupCallNumber2:
                         value = _selectedGroup.Phone2;
                         break;
-                    case 2013:
+                    case (int)RequestCodes.GroupCallNumber3:
                         value = _selectedGroup.Phone3;
                         break;
                     default:
@@ -119,11 +119,11 @@ namespace EasySetDroid
                     {
                         if (btnT == DialogButtonType.Positive)
                         {
-                            if (callNumber == 2011)
+                            if (callNumber == (int)RequestCodes.GroupCallNumber1)
                             {
                                 _adapter.SetPhoneNumber1(val, _selectedGroup);
                             }
-                            else if (callNumber == 2012)
+                            else if (callNumber == (int)RequestCodes.GroupCallNumber2)
                             {
                                 _adapter.SetPhoneNumber2(val, _selectedGroup);
                             }
@@ -149,22 +149,22 @@ namespace EasySetDroid
             if (resultCode != Result.Ok)
                 return;
 
-            var num = ContentUtils.GetContactFromResolver(this, data);
+            var phone = ContentUtils.GetContactFromResolver(this, data);
 
-            if (requestCode == 2011)
+            if (requestCode == (int)RequestCodes.GroupCallNumber1)
             {
-                if (!string.IsNullOrEmpty(num))
-                    _adapter.SetPhoneNumber1(num, _selectedGroup);
+                if (!string.IsNullOrEmpty(phone))
+                    _adapter.SetPhoneNumber1(phone, _selectedGroup);
             }
-            else if(requestCode == 2012)
+            else if(requestCode == (int)RequestCodes.GroupCallNumber2)
             {
-                if (!string.IsNullOrEmpty(num))
-                    _adapter.SetPhoneNumber2(num, _selectedGroup);
+                if (!string.IsNullOrEmpty(phone))
+                    _adapter.SetPhoneNumber2(phone, _selectedGroup);
             }
-            else if (requestCode == 2013)
+            else if (requestCode == (int)RequestCodes.GroupCallNumber3)
             {
-                if (!string.IsNullOrEmpty(num))
-                    _adapter.SetPhoneNumber3(num, _selectedGroup);
+                if (!string.IsNullOrEmpty(phone))
+                    _adapter.SetPhoneNumber3(phone, _selectedGroup);
             }
            
         }
