@@ -162,13 +162,13 @@ namespace EasySetDroid
                     phone1.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
-                        OnCallNumberClick(pos, 2011);                    
+                        OnCallNumberClick(pos, (int)RequestCodes.GroupCallNumber1);                    
                     };
 
                     phone2.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
-                        OnCallNumberClick(pos, 2012);
+                        OnCallNumberClick(pos, (int)RequestCodes.GroupCallNumber2);
                     };
 
                     if (phone3 != null)
@@ -176,7 +176,7 @@ namespace EasySetDroid
                         phone3.Click += (sender, e) =>
                         {
                             int pos = (int)sectionView.Tag;
-                            OnCallNumberClick(pos, 2013);
+                            OnCallNumberClick(pos, (int)RequestCodes.GroupCallNumber3);
                         };
                     }
 

@@ -68,13 +68,13 @@ namespace EasySetDroid
                     phone1.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
-                        OnCallNumberClick(pos, 2011);                    
+                        OnCallNumberClick(pos, (int)RequestCodes.GroupCallNumber1);                    
                     };
 
                     phone2.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
-                        OnCallNumberClick(pos, 2012);
+                        OnCallNumberClick(pos, (int)RequestCodes.GroupCallNumber2);
                     };
 
                     dowv.Click += (sender, e) =>

@@ -88,7 +88,7 @@ namespace EasySetDroid
                                 {
                                     if(button == DialogButtonType.Neutral)
                                     {
-                                        StartActivityForResult(new Intent(Intent.ActionPick, ContactsContract.Contacts.ContentUri), 10001);
+                                        StartActivityForResult(new Intent(Intent.ActionPick, ContactsContract.Contacts.ContentUri), (int)RequestCodes.UserClip);
                                     }else if(button == DialogButtonType.Positive)
                                     {
                                         _model.SetClipValue(_code, pn);
@@ -123,7 +123,7 @@ namespace EasySetDroid
 
         public override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == 10001 && resultCode == Result.Ok)
+            if (requestCode == (int)RequestCodes.UserClip && resultCode == Result.Ok)
             {
                 var value = ContentUtils.GetContactFromResolver(Activity, data);
                 if(!string.IsNullOrEmpty(value))

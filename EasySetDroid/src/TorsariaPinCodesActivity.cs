@@ -91,7 +91,7 @@ namespace EasySetDroid
                 return;
             }
 
-            if (requestCode == 3000)
+            if (requestCode == (int)RequestCodes.TorsariaPinCode)
             {
                 _adapter.ReloadAdapter(new PincodesViewModel(EasySetApp.Current.PinCodeManager, _deviceId, _range));
             }
@@ -106,7 +106,7 @@ namespace EasySetDroid
             intent.PutExtra("type", TorsariaParameterDialog.TYPE_PIN);
             intent.PutExtra("range", _range);
 
-            StartActivityForResult(intent, 3000);
+            StartActivityForResult(intent, (int)RequestCodes.TorsariaPinCode);
         }
 
         void SetupToolbar()

@@ -86,7 +86,7 @@ namespace EasySetDroid
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if (requestCode == 10001 && resultCode == Result.Ok)
+            if (requestCode == (int)RequestCodes.UserClip && resultCode == Result.Ok)
             {
                 var phone = ContentUtils.GetContactFromResolver(this, data);
                 if (! string.IsNullOrEmpty(phone))
@@ -111,7 +111,7 @@ namespace EasySetDroid
         {
             if (button == DialogButtonType.Neutral)
             {
-                StartActivityForResult(new Intent(Intent.ActionPick, ContactsContract.Contacts.ContentUri), 10001);
+                StartActivityForResult(new Intent(Intent.ActionPick, ContactsContract.Contacts.ContentUri), (int)RequestCodes.UserClip);
                 return;
             }
             if (button == DialogButtonType.Positive)

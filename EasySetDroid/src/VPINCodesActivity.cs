@@ -83,7 +83,7 @@ namespace EasySetDroid
 
             if (resultCode == Result.Canceled)
                 return;
-            if (requestCode == 3003)
+            if (requestCode == (int)RequestCodes.VideoCode)
             {
                 _adapter.ReloadAdapter(new DeviceStorage.VideoPinCodesModel(EasySetApp.Current.VideoPinCodeManager, _deviceId, false));
             }
@@ -96,7 +96,7 @@ namespace EasySetDroid
             intent.PutExtra("codeId", codeId);
             intent.PutExtra("edit", edit);
             intent.PutExtra("type", (int)ConfigSettingsCodeKind.VIDEO);
-            StartActivityForResult(intent, 3003);
+            StartActivityForResult(intent, (int)RequestCodes.VideoCode);
         }
 
         private void SetupToolbar()
