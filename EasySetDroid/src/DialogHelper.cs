@@ -549,7 +549,7 @@ namespace EasySetDroid
             {
                 progDlg.ShowEvent += (ss, ee) =>
                 {
-                    ((Android.App.AlertDialog)progDlg).GetButton((int)DialogButtonType.Positive).Click += (s, e) =>
+                    progDlg.GetButton((int)DialogButtonType.Positive).Click += (s, e) =>
                     {
                         abortAction?.Invoke();
                     };
