@@ -44,7 +44,7 @@ namespace EasySetDroid
         {
             ShowProgressDialog("WaitingForDeviceConnection".Translate(), false, abortButton: true);
 
-            UnregisterPogressReceiver();
+            UnregisterProgressReceiver();
             rcv = new SyncService.ProgressReceiver();
 
             RegisterReceiver(rcv, new IntentFilter("OP_PROGRESS"));
@@ -53,7 +53,7 @@ namespace EasySetDroid
             {
                 if (e.Finished)
                 {
-                    UnregisterPogressReceiver();
+                    UnregisterProgressReceiver();
                     progressDialog.Dismiss();
                     if (!e.Success)
                     {
@@ -73,7 +73,7 @@ namespace EasySetDroid
                 }
                 else
                 {
-                    var message = e.DataTranfered > 0 ? $"{e.Operation} ... ( {e.DataTranfered} bytes )" : e.DeviceStatus;
+                    var message = e.DataTransferred > 0 ? $"{e.Operation} ... ( {e.DataTransferred} bytes )" : e.DeviceStatus;
                     progressDialog.SetMessage("PleaseWait".Translate());
                     progressDialog.SetTitle(message);
                     progressDialog.Show();
@@ -122,7 +122,7 @@ namespace EasySetDroid
             }
         }
 
-        void UnregisterPogressReceiver()
+        void UnregisterProgressReceiver()
         {
             if(rcv!=null)
             {
@@ -134,7 +134,7 @@ namespace EasySetDroid
 
         protected override void OnDestroy()
         {
-            UnregisterPogressReceiver();
+            UnregisterProgressReceiver();
             if (servConnection != null)
                 UnbindService(servConnection);
             base.OnDestroy();

@@ -18,7 +18,7 @@ namespace EasySetDroid.Services
         public bool Finished { get; set; }
         public bool Success { get; set; }
         public string Operation { get; set; }
-        public long DataTranfered { get; set; }
+        public long DataTransferred { get; set; }
         public string DeviceStatus { get; set; }
     }
 
@@ -44,7 +44,7 @@ namespace EasySetDroid.Services
                     Finished = intent.GetBooleanExtra("finished", false),
                     Success = intent.GetBooleanExtra("success", false),
                     Operation = intent.GetStringExtra("operation"),
-                    DataTranfered = intent.GetLongExtra("dataTransfered", 0),
+                    DataTransferred = intent.GetLongExtra("dataTransfered", 0),
                     DeviceStatus = intent.GetStringExtra("deviceStatus")
                 });
             }
@@ -151,13 +151,13 @@ namespace EasySetDroid.Services
             StopSelf();
         }
 
-        void Report(bool finished, bool success, string operation, long dataTransfered)
+        void Report(bool finished, bool success, string operation, long dataTransferred)
         {
             var intent = new Intent(ACTION_PROGRESS);
             intent.PutExtra("finished", finished);
             intent.PutExtra("success", success);
             intent.PutExtra("operation", operation);
-            intent.PutExtra("dataTransfered", dataTransfered);
+            intent.PutExtra("dataTransfered", dataTransferred);
             intent.PutExtra("deviceStatus", operation);
             SendBroadcast(intent);
         }
