@@ -37,11 +37,11 @@ namespace EasySetDroid
         {
             var h = holder as ViewHolder;
             h.ItemView.Tag = position;
-            var device = _data.Controls[position];
-            h.TvOutput.Text = device.DisplayName;
-            h.TvState.Text = device.LastCommandStr;
-            h.ButtonOn.Text = device.ButtonONText;
-            h.ButtonOff.Text = device.ButtonOFFText;
+            var control = _data.Controls[position];
+            h.TvOutput.Text = control.DisplayName;
+            h.TvState.Text = control.LastCommandStr;
+            h.ButtonOn.Text = control.ButtonONText;
+            h.ButtonOff.Text = control.ButtonOFFText;
         }
 
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
