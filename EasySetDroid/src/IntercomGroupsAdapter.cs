@@ -64,8 +64,7 @@ namespace EasySetDroid
 
             for (int i = 0; i < _sectionIndexes.Length; i++)
             {
-                var r = _sectionIndexes[i].ToString();
-                _sectionTitles[i] = r;
+                _sectionTitles[i] = _sectionIndexes[i].ToString();
             }
 
             return _sectionTitles;
@@ -107,14 +106,14 @@ namespace EasySetDroid
         {
             var sectionView = convertView as SectionView;
 
-                SubValueView apsv = null;
+                SubValueView apartmentView = null;
                 SubValueView phone1 = null;
                 SubValueView phone2 = null;
                 SubValueView phone3 = null;
 
-                SubValueView dowv = null;
-                SubValueView rdv = null;
-                SubValueView namev = null;
+                SubValueView outputView = null;
+                SubValueView delayView = null;
+                SubValueView nameView = null;
                 
                 if (sectionView == null)
                 {
@@ -125,7 +124,7 @@ namespace EasySetDroid
                     
                     if (!_isSoloAlba)
                     {
-                        sectionView.AddView(apsv = new SubValueView(context, "AppartmentNo".Translate(), "", true));
+                        sectionView.AddView(apartmentView = new SubValueView(context, "AppartmentNo".Translate(), "", true));
                     }
 
                     sectionView.AddView(phone1 = new SubValueView(context, "PhoneNumber".Translate() + " 1", "", true));
@@ -136,13 +135,13 @@ namespace EasySetDroid
                         sectionView.AddView(phone3 = new SubValueView(context, "PhoneNumber".Translate() + " 3", "", true));
                     }
 
-                    sectionView.AddView(dowv = new SubValueView(context, "DriveOutput".Translate(), "", true));
-                    sectionView.AddView(rdv = new SubValueView(context, "RedirectDelay".Translate(), "", true));
-                    sectionView.AddView(namev = new SubValueView(context, "Name".Translate(), "", false));
+                    sectionView.AddView(outputView = new SubValueView(context, "DriveOutput".Translate(), "", true));
+                    sectionView.AddView(delayView = new SubValueView(context, "RedirectDelay".Translate(), "", true));
+                    sectionView.AddView(nameView = new SubValueView(context, "Name".Translate(), "", false));
 
-                    if (apsv != null)
+                    if (apartmentView != null)
                     {
-                        apsv.Click += (sender, e) =>
+                        apartmentView.Click += (sender, e) =>
                         {
                             int pos = (int)sectionView.Tag;
 
@@ -180,7 +179,7 @@ namespace EasySetDroid
                         };
                     }
 
-                    dowv.Click += (sender, e) =>
+                    outputView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
@@ -197,7 +196,7 @@ namespace EasySetDroid
                         }));
                     };
 
-                    rdv.Click += (sender, e) =>
+                    delayView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
@@ -214,7 +213,7 @@ namespace EasySetDroid
                         }));
                     };
 
-                    namev.Click += (sender, e) =>
+                    nameView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
@@ -233,7 +232,7 @@ namespace EasySetDroid
                 else
                 {
                     if (!_isSoloAlba)
-                         apsv = (sectionView.Views[0]) as SubValueView;
+                         apartmentView = (sectionView.Views[0]) as SubValueView;
 
                     var firstPhone = _isSoloAlba ? 0 : 1;
                     phone1 = (sectionView.Views[firstPhone]) as SubValueView;
@@ -242,16 +241,16 @@ namespace EasySetDroid
                     if (_isSoloAlba)
                         phone3 = (sectionView.Views[2]) as SubValueView;
 
-                    dowv = (sectionView.Views[sectionView.Views.Count - 3]) as SubValueView;
-                    rdv = (sectionView.Views[sectionView.Views.Count - 2]) as SubValueView;
-                    namev = (sectionView.Views[sectionView.Views.Count - 1]) as SubValueView;
+                    outputView = (sectionView.Views[sectionView.Views.Count - 3]) as SubValueView;
+                    delayView = (sectionView.Views[sectionView.Views.Count - 2]) as SubValueView;
+                    nameView = (sectionView.Views[sectionView.Views.Count - 1]) as SubValueView;
                 }
 
                 sectionView.Tag = position;
                 sectionView.Caption = "Group".Translate(position + 1);
 
-                if (apsv != null)
-                    apsv.Value = _groups[position].Appartment.ToString();
+                if (apartmentView != null)
+                    apartmentView.Value = _groups[position].Appartment.ToString();
 
                 phone1.Value = GetPhoneNumberText(_groups[position].Phone1);
                 phone2.Value = GetPhoneNumberText(_groups[position].Phone2);
@@ -259,10 +258,10 @@ namespace EasySetDroid
                 if (phone3 != null)
                     phone3.Value = GetPhoneNumberText(_groups[position].Phone3);
 
-                dowv.Value = OutputOptions[_groups[position].Output];
-                rdv.Value = _groups[position].Delay.ToString() + " sec";
+                outputView.Value = OutputOptions[_groups[position].Output];
+                delayView.Value = _groups[position].Delay.ToString() + " sec";
 
-                namev.Value = string.IsNullOrEmpty(_groups[position].Name) ? "NotSet".Translate() : _groups[position].Name;
+                nameView.Value = string.IsNullOrEmpty(_groups[position].Name) ? "NotSet".Translate() : _groups[position].Name;
 
                 return sectionView;
         }

@@ -29,26 +29,26 @@ namespace EasySetDroid
         {
             var sectionView = convertView as SectionView;
 
-                SubValueView apsv = null;
+                SubValueView apartmentView = null;
                 SubValueView phone1 = null;
                 SubValueView phone2 = null;
-                SubValueView dowv = null;
-                SubValueView rdv = null;
-                SubValueView namev = null;
+                SubValueView outputView = null;
+                SubValueView delayView = null;
+                SubValueView nameView = null;
 
                 if (sectionView == null)
                 {
                     var context = parent.Context;
 
                     sectionView = new SectionView(parent.Context, string.Format("Group {0}", position + 1));
-                    sectionView.AddView(apsv = new SubValueView(context, "AppartmentNo".Translate(), "", true));
+                    sectionView.AddView(apartmentView = new SubValueView(context, "AppartmentNo".Translate(), "", true));
                     sectionView.AddView(phone1 = new SubValueView(context, "PhoneNumber".Translate() + " 1", "", true));
                     sectionView.AddView(phone2 = new SubValueView(context, "PhoneNumber".Translate() + " 2", "", true));
-                    sectionView.AddView(dowv = new SubValueView(context, "DriveOutput".Translate(), "", true));
-                    sectionView.AddView(rdv = new SubValueView(context, "RedirectDelay".Translate(), "", true));
-                    sectionView.AddView(namev = new SubValueView(context, "Name".Translate(), "", false));
+                    sectionView.AddView(outputView = new SubValueView(context, "DriveOutput".Translate(), "", true));
+                    sectionView.AddView(delayView = new SubValueView(context, "RedirectDelay".Translate(), "", true));
+                    sectionView.AddView(nameView = new SubValueView(context, "Name".Translate(), "", false));
 
-                    apsv.Click += (sender, e) =>
+                    apartmentView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
@@ -77,7 +77,7 @@ namespace EasySetDroid
                         OnCallNumberClick(pos, (int)RequestCodes.GroupCallNumber2);
                     };
 
-                    dowv.Click += (sender, e) =>
+                    outputView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
@@ -94,7 +94,7 @@ namespace EasySetDroid
                         }));
                     };
 
-                    rdv.Click += (sender, e) =>
+                    delayView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
@@ -111,7 +111,7 @@ namespace EasySetDroid
                         }));
                     };
 
-                    namev.Click += (sender, e) =>
+                    nameView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
@@ -129,24 +129,24 @@ namespace EasySetDroid
                 }
                 else
                 {
-                    apsv = (sectionView.Views[0]) as SubValueView;
+                    apartmentView = (sectionView.Views[0]) as SubValueView;
                     phone1 = (sectionView.Views[1]) as SubValueView;
                     phone2 = (sectionView.Views[2]) as SubValueView;
-                    dowv = (sectionView.Views[3]) as SubValueView;
-                    rdv = (sectionView.Views[4]) as SubValueView;
-                    namev = (sectionView.Views[5]) as SubValueView;
+                    outputView = (sectionView.Views[3]) as SubValueView;
+                    delayView = (sectionView.Views[4]) as SubValueView;
+                    nameView = (sectionView.Views[5]) as SubValueView;
                 }
 
                 sectionView.Tag = position;
                 sectionView.Caption = "Group".Translate(position+1);
 
 
-                apsv.Value = _groups[position].Appartment.ToString();
+                apartmentView.Value = _groups[position].Appartment.ToString();
                 phone1.Value = GetPhoneNumberText(_groups[position].Phone1);
                 phone2.Value = GetPhoneNumberText(_groups[position].Phone2);
-                dowv.Value = OutputOptions[_groups[position].Output];
-                rdv.Value = _groups[position].Delay.ToString() + " sec";
-                namev.Value = string.IsNullOrEmpty(_groups[position].Name) ? "NotSet".Translate() : _groups[position].Name;
+                outputView.Value = OutputOptions[_groups[position].Output];
+                delayView.Value = _groups[position].Delay.ToString() + " sec";
+                nameView.Value = string.IsNullOrEmpty(_groups[position].Name) ? "NotSet".Translate() : _groups[position].Name;
 
                 
                 return sectionView;
