@@ -133,9 +133,9 @@ namespace EasySetDroid
         {
             base.Dispose(disposing);
 
-            foreach (var ascfPair in allFragments)
+            foreach (var tab in allFragments)
             {
-                ((FragmentWrapper)ascfPair).Fragment.Dispose();
+                ((FragmentWrapper)tab).Fragment.Dispose();
             }
             allFragments.Clear();
             activeFragments.Clear();
@@ -196,11 +196,11 @@ namespace EasySetDroid
                 {
                     if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device))
                     {
-                        AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 1, true), PIN_CODES, "pinac", PinCodesActive);
+                        AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.TEMP_CODES, true), PIN_CODES, "pinac", PinCodesActive);
                     }
                     else if (device.SupportsScs)
                     {
-                        AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 0, false), PIN_CODES, "pinac", PinCodesActive);
+                        AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.STANDARD_CODES, false), PIN_CODES, "pinac", PinCodesActive);
                     }
                 }
             }
@@ -208,7 +208,7 @@ namespace EasySetDroid
             {
                 if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device) || device.SupportsScs)
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 1, DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device)), TEMP_CODES, "pinte", TempCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.TEMP_CODES, DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device)), TEMP_CODES, "pinte", TempCodesActive);
                 }
                 else
                 {
@@ -219,7 +219,7 @@ namespace EasySetDroid
             {
                 if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device) && HasExtendedVPinOptions || device.SupportsScs)
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 3, DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device) && HasExtendedVPinOptions), VIDEO_CODES, "video", VideoCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.VIDEO_CODES, DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device) && HasExtendedVPinOptions), VIDEO_CODES, "video", VideoCodesActive);
                 }
                 else
                 {
@@ -235,7 +235,7 @@ namespace EasySetDroid
             {
                 if (device.SupportsScs)
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 2, false), CID, "users", UsersActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.CLIPS, false), CID, "users", UsersActive);
                 }
                 else
                 {
@@ -274,7 +274,7 @@ namespace EasySetDroid
                     }
                     else if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device))
                     {
-                        AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 1, true), PIN_CODES, "pinac", PinCodesActive);
+                        AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.TEMP_CODES, true), PIN_CODES, "pinac", PinCodesActive);
                     }
                 }
                 if (device.TempPinCodesCount > 0)
@@ -286,7 +286,7 @@ namespace EasySetDroid
             {
                 if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device) && HasExtendedVPinOptions && hasPowerSupplyModule)
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 3, DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device)), VIDEO_CODES, "video", VideoCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.VIDEO_CODES, DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device)), VIDEO_CODES, "video", VideoCodesActive);
                 }
                 else
                 {
@@ -331,7 +331,7 @@ namespace EasySetDroid
                 }
                 else if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device))
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 1, true), PIN_CODES, "pinac", PinCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.TEMP_CODES, true), PIN_CODES, "pinac", PinCodesActive);
                 }
             }
             if (device.TempPinCodesCount > 0)
@@ -342,7 +342,7 @@ namespace EasySetDroid
             {
                 if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device) && HasExtendedVPinOptions)
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 3, true), VIDEO_CODES, "video", VideoCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.VIDEO_CODES, true), VIDEO_CODES, "video", VideoCodesActive);
                 }
                 else
                 {
@@ -382,7 +382,7 @@ namespace EasySetDroid
                 }
                 else if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device))
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 1, true), PIN_CODES, "pinac", PinCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.TEMP_CODES, true), PIN_CODES, "pinac", PinCodesActive);
                 }
             }
             if (device.TempPinCodesCount > 0)
@@ -393,7 +393,7 @@ namespace EasySetDroid
             {
                 if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device) && HasExtendedVPinOptions)
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 3, true), VIDEO_CODES, "video", VideoCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.VIDEO_CODES, true), VIDEO_CODES, "video", VideoCodesActive);
                 }
                 else
                 {
@@ -432,7 +432,7 @@ namespace EasySetDroid
                 }
                 else if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device))
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 1, true), PIN_CODES, "pinac", PinCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.TEMP_CODES, true), PIN_CODES, "pinac", PinCodesActive);
                 }
             }
             if (device.TempPinCodesCount > 0)
@@ -443,7 +443,7 @@ namespace EasySetDroid
             {
                 if (DeviceStorage.FWUtils.HasExtendedPinsVpinsStructure(device) && HasExtendedVPinOptions)
                 {
-                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, 3, true), VIDEO_CODES, "video", VideoCodesActive);
+                    AddFragment(TorsariaCodesFragment.NewInstance(device.ID, TorsariaCodesFragment.VIDEO_CODES, true), VIDEO_CODES, "video", VideoCodesActive);
                 }
                 else
                 {
