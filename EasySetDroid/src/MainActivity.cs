@@ -136,7 +136,7 @@ namespace EasySetDroid
             {
                 bool serverError = false;
                 var rest = new Rest(EasySetApp.Current.AuthToken);
-                var settings = await rest.GetAllSettings(Device.ID, ServerUrl.GetURLSettingsSegments(Device.Type == 11));
+                var settings = await rest.GetAllSettings(Device.ID, ServerUrl.GetURLSettingsSegments(Device.Type == (int)DeviceType.GSW2_TORSARIA));
 
                 var admins = await rest.GetTableParameters<AdminJson>("/rest/dev_admin/", Device.ID);
                 var activeTabs = await rest.GetActiveTabs(Device.ID);
@@ -183,9 +183,9 @@ namespace EasySetDroid
                     SetupToolbar();
 
                     ISharedPreferences preference = PreferenceManager.GetDefaultSharedPreferences(this);
-                    bool isFirstStart = preference.GetBoolean(Device.ID.ToString(), false);
+                    bool activeTabsShown = preference.GetBoolean(Device.ID.ToString(), false);
 
-                    if (!isFirstStart)
+                    if (!activeTabsShown)
                     {
                         ShowActiveTabsDialog();
                         ISharedPreferencesEditor editor = preference.Edit();
