@@ -15,15 +15,15 @@ namespace EasySetDroid
     {
         public event DialogEventHandler Dismissed;
 
-        public static OutputDialog NewInstance(string btnOnText, string btnOffText, int outputNUmber)
+        public static OutputDialog NewInstance(string btnOnText, string btnOffText, int outputNumber)
         {
-            var dailog = new OutputDialog();
+            var dialog = new OutputDialog();
 
             var args = new Bundle();
             args.PutString("btnON", btnOnText);
             args.PutString("btnOFF", btnOffText);
-            dailog.Arguments = args;
-            return dailog;
+            dialog.Arguments = args;
+            return dialog;
         }
 
         public override Android.App.Dialog OnCreateDialog(Bundle savedInstanceState)
