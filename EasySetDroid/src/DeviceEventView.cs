@@ -47,9 +47,7 @@ namespace EasySetDroid
 
 			Id = id;
 
-			var sourcePar = new AbsListView.LayoutParams(ViewGroup.LayoutParams.MatchParent,ViewGroup.LayoutParams.WrapContent);
-
-			LayoutParameters = sourcePar;
+			LayoutParameters = new AbsListView.LayoutParams(ViewGroup.LayoutParams.MatchParent,ViewGroup.LayoutParams.WrapContent);
 		}
 
 		public DeviceEventView (Context context, string number, string value, string timeStamp, bool itemDivider, int id) :base (context, null)

@@ -64,8 +64,7 @@ namespace EasySetDroid
 			Background = Context.Resources.GetDrawable(Resource.Drawable.abc_item_background_holo_light);
 			Id = id;
 		
-			var lp = new AbsListView.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-			this.LayoutParameters = lp;
+			this.LayoutParameters = new AbsListView.LayoutParams (ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
 		}
 
 		/// <summary>
