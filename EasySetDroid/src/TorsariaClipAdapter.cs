@@ -84,9 +84,9 @@ namespace EasySetDroid
 
             holder.ButtonDelete.Click += (sender, e) =>
             {
-                var id = (int) (sender as AppCompatButton).Tag;
+                var pos = (int) (sender as AppCompatButton).Tag;
 
-                DeleteCode (holder, id);
+                DeleteCode (holder, pos);
             };
             return holder;
         }

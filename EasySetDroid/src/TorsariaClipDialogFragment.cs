@@ -80,18 +80,18 @@ namespace EasySetDroid
 
                     _valueView.Click += (object sender, EventArgs e) =>
                     {
-                        ContentUtils.GetContactsAsync(Activity, (c) => 
+                        ContentUtils.GetContactsAsync(Activity, (contacts) => 
                         {
                             Activity.RunOnUiThread(() => 
                             {
-                                DialogHelper.PhoneEntryDialog(this.Activity, Extensions.Translate("PhoneNumber"), _code.PhoneNumber, c, (DialogButtonType button, string pn) => 
+                                DialogHelper.PhoneEntryDialog(this.Activity, Extensions.Translate("PhoneNumber"), _code.PhoneNumber, contacts, (DialogButtonType button, string phoneNumber) => 
                                 {
                                     if(button == DialogButtonType.Neutral)
                                     {
                                         StartActivityForResult(new Intent(Intent.ActionPick, ContactsContract.Contacts.ContentUri), (int)RequestCodes.UserClip);
                                     }else if(button == DialogButtonType.Positive)
                                     {
-                                        _model.SetClipValue(_code, pn);
+                                        _model.SetClipValue(_code, phoneNumber);
                                         _valueView.Value = _model.GetValueStr(_code);
                                     }
                                 });
