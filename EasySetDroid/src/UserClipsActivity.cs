@@ -68,9 +68,9 @@ namespace EasySetDroid
             ThreadPool.QueueUserWorkItem(async t =>
                                          {
                                              var rest = new Rest(EasySetApp.Current.AuthToken);
-                                             var userclip = await rest.GetTableParameters<UsersJson>("/rest/dev_users/", deviceId);
-                                             if (userclip != null)
-                                                 EasySetApp.Current.ClipsManager.UpdateClips(userclip);
+                                             var clips = await rest.GetTableParameters<UsersJson>("/rest/dev_users/", deviceId);
+                                             if (clips != null)
+                                                 EasySetApp.Current.ClipsManager.UpdateClips(clips);
 
                                              RunOnUiThread(() =>
                                                           {   dlg.Dismiss();
@@ -98,11 +98,11 @@ namespace EasySetDroid
         private void OnUserClipClick(Userclip clip)
         {
             selectedClip = clip;
-            ContentUtils.GetContactsAsync(this, c =>
+            ContentUtils.GetContactsAsync(this, contacts =>
                                                 {
                                                     RunOnUiThread(() =>
                                                                   {
-                                                                      DialogHelper.PhoneEntryDialog(this, "EnterPhoneNumber".Translate(), selectedClip.PhoneNumber, c, OnDialogCallBack);
+                                                                      DialogHelper.PhoneEntryDialog(this, "EnterPhoneNumber".Translate(), selectedClip.PhoneNumber, contacts, OnDialogCallBack);
                                                                   });
                                                 });
         }

@@ -83,8 +83,7 @@ namespace EasySetDroid
             _sectionTitles = new Java.Lang.Object[_sectionIndexes.Length];
             for (var j = 0; j < _sectionIndexes.Length; j++)
             {
-                var item = _sectionIndexes[j].ToString();
-                _sectionTitles[j] = item;
+                _sectionTitles[j] = _sectionIndexes[j].ToString();
             }
 
             return _sectionTitles;
@@ -99,21 +98,21 @@ namespace EasySetDroid
         public override Android.Views.View GetView(int position, Android.Views.View convertView, Android.Views.ViewGroup parent)
         {
 
-            var v = convertView as SectionView;
+            var sectionView = convertView as SectionView;
             SubValueView clipNum = null;
             SubValueView userName = null;
 
-            if (v == null)
+            if (sectionView == null)
             {
-                v = new SectionView(parent.Context, $"CLP {position+1}");
-                v.AddView(clipNum=new SubValueView(ctx, "PhoneNumber".Translate()));
-                v.AddView(userName=new SubValueView(ctx, "UserName".Translate(), "", false));
+                sectionView = new SectionView(parent.Context, $"CLP {position+1}");
+                sectionView.AddView(clipNum=new SubValueView(ctx, "PhoneNumber".Translate()));
+                sectionView.AddView(userName=new SubValueView(ctx, "UserName".Translate(), "", false));
 
-                clipNum.Click += (s, e) => RowClick?.Invoke(this[(int)v.Tag]);
+                clipNum.Click += (s, e) => RowClick?.Invoke(this[(int)sectionView.Tag]);
 
                 userName.Click += (sender, e) =>
                                   {
-                                      var pos = (int) v.Tag;
+                                      var pos = (int) sectionView.Tag;
                                       DialogHelper.TextEntryDialog(ctx, "CallerIDNoUser".Translate(pos + 1),
                                                                    this[pos].Name, "", new Action<string>(val =>
                                                                                        {
@@ -128,18 +127,18 @@ namespace EasySetDroid
             }
             else
             {
-                clipNum = v.Views[0] as SubValueView;
-                userName = v.Views[1] as SubValueView;
+                clipNum = sectionView.Views[0] as SubValueView;
+                userName = sectionView.Views[1] as SubValueView;
 
             }
 
-            v.Tag = position;
+            sectionView.Tag = position;
 
-            v.Caption = "CLP " + _vm.ClipList[position].Position;
+            sectionView.Caption = "CLP " + _vm.ClipList[position].Position;
             clipNum.Value = this[position].PhoneNumber;
             userName.Value = this[position].Name;
 
-            return v;
+            return sectionView;
         }
 
         public override int Count => _vm.ClipList.Count;
