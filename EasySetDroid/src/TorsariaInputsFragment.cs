@@ -31,13 +31,13 @@ namespace EasySetDroid
 
     public static TorsariaInputsFragment NewInstance(Device device, string module)
     {
-      TorsariaInputsFragment retVal = new TorsariaInputsFragment();
+      TorsariaInputsFragment fragment = new TorsariaInputsFragment();
       Bundle arg = new Bundle();
       arg.PutInt(EXTRA_ID, device.ID);
       arg.PutString(EXTRA_MODULE, module);
       arg.PutString(EXTRA_CONNECTED_EXIOS, device.TorsariaModules);
-      retVal.Arguments = arg;
-      return retVal;
+      fragment.Arguments = arg;
+      return fragment;
     }
 
     public override void OnActivityCreated(Bundle savedInstanceState)
@@ -120,7 +120,7 @@ namespace EasySetDroid
 
       public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
       {
-        SectionView retVal = new SectionView(parent.Context, "");
+        SectionView sectionView = new SectionView(parent.Context, "");
         SubValueView mode = new SubValueView(parent.Context, "Input mode", "Normally open - Negative triggered", true);
         mode.Click += (sender, e) =>
         {
@@ -133,7 +133,7 @@ namespace EasySetDroid
                                             NotifyDataSetChanged();
                                           });
         };
-        retVal.AddView(mode);
+        sectionView.AddView(mode);
         SubValueView delay = new SubValueView(parent.Context, "Input SMS delay", "5 seconds", true);
         delay.Click += (sender, e) =>
         {
@@ -146,7 +146,7 @@ namespace EasySetDroid
           }
           );
         };
-        retVal.AddView(delay);
+        sectionView.AddView(delay);
         DisclosureView outputLinks = new DisclosureView(parent.Context, "OutputLinks".Translate(), true);
         outputLinks.SetDisclosureImage(Resource.Drawable.icon_disclosure_indicator, 22, 22);
         outputLinks.Click += (sender, e) =>
@@ -154,25 +154,25 @@ namespace EasySetDroid
           int pos = (int)(sender as DisclosureView).Tag;
           Intent intent = new Intent(_context, typeof(TorsariaOutputLinksActivity));
           intent.PutExtra(EXTRA_ID, _device.ID);
-          intent.PutExtra("input", pos + 1);
+          intent.PutExtra(TorsariaOutputLinksActivity.EXTRA_INPUT, pos + 1);
           intent.PutExtra(EXTRA_MODULE, _module);
           intent.PutExtra(EXTRA_CONNECTED_EXIOS, _device.TorsariaModules);
           _context.StartActivity(intent);
         };
-        retVal.AddView(outputLinks);
+        sectionView.AddView(outputLinks);
         DisclosureView notification = new DisclosureView(parent.Context, "AdminNotification".Translate(), false);
         notification.SetDisclosureImage(Resource.Drawable.icon_disclosure_indicator, 22, 22);
         notification.Click += (sender, e) =>
         {
           int pos = (int)(sender as DisclosureView).Tag;
           Intent intent = new Intent(_context, typeof(TorsariaAdminNotificationActivity));
-          intent.PutExtra("devId", _device.ID);
-          intent.PutExtra("input", pos + 1);
+          intent.PutExtra(TorsariaAdminNotificationActivity.EXTRA_ID, _device.ID);
+          intent.PutExtra(TorsariaAdminNotificationActivity.EXTRA_INPUT, pos + 1);
           intent.PutExtra(EXTRA_MODULE, _module);
           _context.StartActivity(intent);
         };
-        retVal.AddView(notification);
-        return new ViewHolder(retVal);
+        sectionView.AddView(notification);
+        return new ViewHolder(sectionView);
       }
 
       #endregion

@@ -35,10 +35,10 @@ namespace EasySetDroid
     public static TorsariaOutputsFragment NewInstance(int deviceId, string module)
     {
       TorsariaOutputsFragment fragment = new TorsariaOutputsFragment();
-      Bundle tmpBundle = new Bundle();
-      tmpBundle.PutInt(EXTRA_ID, deviceId);
-      tmpBundle.PutString(EXTRA_MODULE, module);
-      fragment.Arguments = tmpBundle;
+      Bundle args = new Bundle();
+      args.PutInt(EXTRA_ID, deviceId);
+      args.PutString(EXTRA_MODULE, module);
+      fragment.Arguments = args;
       return fragment;
     }
 
@@ -114,7 +114,7 @@ namespace EasySetDroid
 
       public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
       {
-        SectionView retVal = new SectionView(parent.Context, "");
+        SectionView sectionView = new SectionView(parent.Context, "");
         SubValueView mode = new SubValueView(parent.Context, "OutputMode".Translate(), "OutputPulseDuration".Translate(), true);
         mode.Click += (sender, e) =>
         {
@@ -127,7 +127,7 @@ namespace EasySetDroid
             NotifyDataSetChanged();
           });
         };
-        retVal.AddView(mode);
+        sectionView.AddView(mode);
         SubValueView pulse = new SubValueView(parent.Context, "OutputPulseDuration".Translate(), "5 seconds");
         pulse.Click += (sender, e) =>
         {
@@ -141,8 +141,8 @@ namespace EasySetDroid
           }
           );
         };
-        retVal.AddView(pulse);
-        return new ViewHolder(retVal);
+        sectionView.AddView(pulse);
+        return new ViewHolder(sectionView);
       }
 
       private void SetUpRowView(ViewHolder vh, int mode)
