@@ -36,12 +36,12 @@ namespace EasySetDroid
 		protected List<FragmentWrapper> _fragmentObjs = new List<FragmentWrapper>();
 
 		protected TorsariaParamPagerAdapter(
-			Android.Support.V4.App.FragmentManager manager, int deviceId, int paramterType, int parameterId,
+			Android.Support.V4.App.FragmentManager manager, int deviceId, int parameterType, int parameterId,
 			params object[] args)
 			: base(manager)
 		{
 			_deviceId = deviceId;
-			_type = paramterType;
+			_type = parameterType;
 			_id = parameterId;
 
 			CreateFragments(args);
