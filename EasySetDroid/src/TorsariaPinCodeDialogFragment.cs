@@ -66,7 +66,7 @@ namespace EasySetDroid
 
             _valueView.Click += (object sender, EventArgs e) =>
             {
-                DialogHelper.PinCodeDialog(Activity, Extensions.Translate("Code"), _code.Pin, "", false, (long val, bool obj) =>
+                DialogHelper.PinCodeDialog(Activity, Extensions.Translate("Code"), _code.Pin, "", false, (long val, bool incrementAll) =>
                 {
                     _model.SetCodeValue(_code, val);
                     _valueView.Value = _model.GetCodeValueStr(_code);

@@ -87,7 +87,7 @@ namespace EasySetDroid {
             };
             section.AddView(_valueView = new RightAlignedValueView(this.Activity, "Code".Translate(), _model.GetCodeValueStr(_code)) { GravityRight = true });
             _valueView.Click += (sender, e) => {
-                DialogHelper.PinCodeDialog(Activity, "Code".Translate(), _code.Pin, "", false, (long val, bool obj) => {
+                DialogHelper.PinCodeDialog(Activity, "Code".Translate(), _code.Pin, "", false, (long val, bool incrementAll) => {
                     _model.SetCodeValue(_code, val);
                     _valueView.Value = _model.GetCodeValueStr(_code);
                 });
