@@ -74,9 +74,9 @@ namespace EasySetDroid
         {
             var intent = new Intent(this, typeof(TorsariaClipDialog));
             intent.PutExtra(EXTRA_ID, _deviceId);
-            intent.PutExtra("codeId", clipId);
-            intent.PutExtra("edit", edit);
-            intent.PutExtra("type", TorsariaParameterDialog.TYPE_CLIP);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_CODE_ID, clipId);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_EDIT, edit);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_TYPE, TorsariaParameterDialog.TYPE_CLIP);
             StartActivityForResult(intent, (int)RequestCodes.TorsariaClip);
         }
 

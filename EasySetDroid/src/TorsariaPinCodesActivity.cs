@@ -101,10 +101,10 @@ namespace EasySetDroid
         {
             var intent = new Intent(this, typeof(TorsariaPinCodeDialog));
             intent.PutExtra(EXTRA_ID, _deviceId);
-            intent.PutExtra("codeId", codeId);
-            intent.PutExtra("edit", edit);
-            intent.PutExtra("type", TorsariaParameterDialog.TYPE_PIN);
-            intent.PutExtra("range", _range);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_CODE_ID, codeId);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_EDIT, edit);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_TYPE, TorsariaParameterDialog.TYPE_PIN);
+            intent.PutExtra(TorsariaPinCodeDialog.EXTRA_CODE_RANGE, _range);
 
             StartActivityForResult(intent, (int)RequestCodes.TorsariaPinCode);
         }

@@ -93,9 +93,9 @@ namespace EasySetDroid
         {
             var intent = new Intent(this, typeof(VideoPinDialog));
             intent.PutExtra(EXTRA_ID, _deviceId);
-            intent.PutExtra("codeId", codeId);
-            intent.PutExtra("edit", edit);
-            intent.PutExtra("type", (int)ConfigSettingsCodeKind.VIDEO);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_CODE_ID, codeId);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_EDIT, edit);
+            intent.PutExtra(TorsariaParameterDialog.EXTRA_TYPE, (int)ConfigSettingsCodeKind.VIDEO);
             StartActivityForResult(intent, (int)RequestCodes.VideoCode);
         }
 

@@ -56,7 +56,7 @@ namespace EasySetDroid.Fragments.Gsw
 
                     var intent = new Intent(Activity, typeof(TorsariaModuleActivity));
                     intent.PutExtra(EXTRA_ID, _deviceId);
-                    intent.PutExtra("module", moduleName.ToString());
+                    intent.PutExtra(TorsariaModuleActivity.EXTRA_MODULE, moduleName.ToString());
 
                     Activity.StartActivity(intent);
                 };
