@@ -59,8 +59,7 @@ namespace EasySetDroid
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.torsaria_settings_fragment, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.torsaria_settings_fragment, container, false);
         }
     }
 }
