@@ -46,9 +46,9 @@ namespace EasySetDroid.Fragments.Gsw
                 var view = new DisclosureView(Activity, "Module " + module.ToString(), (i != _modules.Length - 1));
 
                 view.Tag = i;
-                view.Click += (b, a) =>
+                view.Click += (sender, e) =>
                 {
-                    DisclosureView clicked = (DisclosureView)b;
+                    DisclosureView clicked = (DisclosureView)sender;
 
                     var index = (int)clicked.Tag;
 
@@ -70,9 +70,7 @@ namespace EasySetDroid.Fragments.Gsw
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var Root = inflater.Inflate(Resource.Layout.torsaria_modules_fragment, container, false);
-
-            return Root;
+            return inflater.Inflate(Resource.Layout.torsaria_modules_fragment, container, false);
         }
     }
 }
