@@ -38,8 +38,8 @@ namespace EasySetDroid.Fragments.Gsw
         {
             base.OnActivityCreated(savedInstanceState);
 
-            int index = Arguments.GetInt(EXTRA_ID, 0);
-            this.device = EasySetApp.Current.DeviceManager.GetDevice(index);
+            int deviceId = Arguments.GetInt(EXTRA_ID, 0);
+            this.device = EasySetApp.Current.DeviceManager.GetDevice(deviceId);
             this.outputCount = Arguments.GetInt(EXTRA_OUTPUTS_CNT, 0);
             this.usersCount = Arguments.GetInt(EXTRA_CLIPS_CNT, 0);
 
@@ -49,9 +49,7 @@ namespace EasySetDroid.Fragments.Gsw
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var Root = inflater.Inflate(Resource.Layout.recycler_fab_fragment, container, false);
-
-            return Root;
+            return inflater.Inflate(Resource.Layout.recycler_fab_fragment, container, false);
         }
 
         private void SetupRecyclerView(RecyclerView recyclerView)
@@ -137,18 +135,18 @@ namespace EasySetDroid.Fragments.Gsw
             private Android.Views.View CreateSettingsSection(ViewGroup parent)
             {
 
-                  SectionView ClipSettView = new SectionView(parent.Context, "Settings".Translate());
+                  SectionView settingsSection = new SectionView(parent.Context, "Settings".Translate());
 
-                    var SetOutputView = new SubValueView(parent.Context, "CallerIDActivatesOutput".Translate(), _vm.ClipOutpModeStr, true, Resource.Id.clipOutput);
+                    var outputView = new SubValueView(parent.Context, "CallerIDActivatesOutput".Translate(), _vm.ClipOutpModeStr, true, Resource.Id.clipOutput);
                     
-                    SetOutputView.Click += OutputModeClicked;
-                    ClipSettView.AddView(SetOutputView);
+                    outputView.Click += OutputModeClicked;
+                    settingsSection.AddView(outputView);
 
-                    var ClipSecurityView = new SubValueView(parent.Context, "ClipSecurityMode".Translate(), _vm.ClipSecurityModeStr, false, Resource.Id.securityMode);
-                    ClipSecurityView.Click += SecurityModeClicked;
-                    ClipSettView.AddView(ClipSecurityView);
+                    var securityView = new SubValueView(parent.Context, "ClipSecurityMode".Translate(), _vm.ClipSecurityModeStr, false, Resource.Id.securityMode);
+                    securityView.Click += SecurityModeClicked;
+                    settingsSection.AddView(securityView);
 
-                 return ClipSettView;
+                 return settingsSection;
             }
 
             private Android.Views.View CreateShowUsersSection(ViewGroup parent)
@@ -156,14 +154,14 @@ namespace EasySetDroid.Fragments.Gsw
 
                 var section = new SectionView(parent.Context, "CallerIDNo".Translate());
 
-                var showuserclips = new SubValueView(parent.Context, "ShowCIDTable".Translate(), _vm.UsersCount.ToString(), false, Resource.Id.showUserClips);
-                showuserclips.Click += delegate {
-                    Context context = showuserclips.Context;
+                var showUserClipsView = new SubValueView(parent.Context, "ShowCIDTable".Translate(), _vm.UsersCount.ToString(), false, Resource.Id.showUserClips);
+                showUserClipsView.Click += delegate {
+                    Context context = showUserClipsView.Context;
                     Intent details = new Intent(context, typeof(UserClipsActivity));
                     details.PutExtra(UsersFragment.EXTRA_ID, deviceId);
                     context.StartActivity(details);
                 };
-                section.AddView(showuserclips);
+                section.AddView(showUserClipsView);
 
                 return section;
             }
