@@ -17,7 +17,7 @@ namespace EasySetDroid.Fragments.Solo
         SubValueView systemTamperView;
         SubValueView systemArmDisarmView;
         SubValueView networkErrorView;
-        SubValueView listenINNView;
+        SubValueView listenINView;
         SubValueView cidErrorView;
         SubValueView nacCallView;
         SubValueView voiceActiveView;
@@ -65,10 +65,10 @@ namespace EasySetDroid.Fragments.Solo
             base.OnActivityCreated(savedInstanceState);
 
             device = EasySetApp.Current.DeviceManager.GetDevice(Arguments.GetInt(EXTRA_ID, 0));
-            var DeviceClassType = (DeviceType)device.Type;
+            var deviceType = (DeviceType)device.Type;
             outputsCount = Arguments.GetInt(EXTRA_OUT_COUNT, 0);
             inputsCount = Arguments.GetInt(EXTRA_IN_COUNT, 0);
-            _vm = new OutputsViewModel(EasySetApp.Current.SettingsManager, device.ID, outputsCount, DeviceClassType, "");
+            _vm = new OutputsViewModel(EasySetApp.Current.SettingsManager, device.ID, outputsCount, deviceType, "");
 
             container = View.FindViewById<LinearLayout>(Resource.Id.container);
 
@@ -184,15 +184,15 @@ namespace EasySetDroid.Fragments.Solo
                 };
 
                 //Listen to IN indication
-                sectionCommonOut.AddView(listenINNView = new SubValueView(Activity, "ListenININdication".Translate(), _vm.ListenINIndicationDescr, true));
-                listenINNView.Click += (sender, e) =>
+                sectionCommonOut.AddView(listenINView = new SubValueView(Activity, "ListenININdication".Translate(), _vm.ListenINIndicationDescr, true));
+                listenINView.Click += (sender, e) =>
                 {
                     DialogHelper.SingleChoiceDialog(Activity, "ListenININdication".Translate(), _vm.CommonOutputModes,
                                                         _vm.ListenINIndication,
                                                         (int val) =>
                                                         {
                                                             _vm.ListenINIndication = val;
-                                                            listenINNView.Value = _vm.ListenINIndicationDescr;
+                                                            listenINView.Value = _vm.ListenINIndicationDescr;
                                                         });
                 };
 
