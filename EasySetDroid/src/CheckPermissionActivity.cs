@@ -31,9 +31,9 @@ namespace EasySetDroid
 
 		protected void CheckPermissions()
 		{
-			var ReadContacts = ContextCompat.CheckSelfPermission(this, Manifest.Permission.ReadContacts);
-            var Send_SMS = ContextCompat.CheckSelfPermission(this, Manifest.Permission.SendSms);
-            if (ReadContacts != Permission.Granted || Send_SMS != Permission.Granted)
+			var readContacts = ContextCompat.CheckSelfPermission(this, Manifest.Permission.ReadContacts);
+            var sendSms = ContextCompat.CheckSelfPermission(this, Manifest.Permission.SendSms);
+            if (readContacts != Permission.Granted || sendSms != Permission.Granted)
 			{
 				RequestPermissions(Permissions, REQUEST_CODE_ASK_PERMISSIONS);
 			}
