@@ -81,7 +81,7 @@ namespace EasySetDroid
                     {
                         int pos = (int)sectionView.Tag;
 
-                        DialogHelper.SingleChoiceDialog(_context, "DriveOutput".Translate(), OutputOptions, _groups[pos].Output, new Action<int>(val =>
+                        DialogHelper.SingleChoiceDialog(_context, "DriveOutput".Translate(), OutputOptions, _groups[pos].Output, val =>
                         {
 
                             var gr = _groups[pos];
@@ -91,14 +91,14 @@ namespace EasySetDroid
                                 gr.Changed = true;
                                 UpdateGroup(gr);
                             }
-                        }));
+                        });
                     };
 
                     delayView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
-                        DialogHelper.NumberPickerDialog(_context, "RedirectDelay".Translate(), 0, 100, _groups[pos].Delay, new Action<int>(val =>
+                        DialogHelper.NumberPickerDialog(_context, "RedirectDelay".Translate(), 0, 100, _groups[pos].Delay, val =>
                         {
 
                             var gr = _groups[pos];
@@ -108,14 +108,14 @@ namespace EasySetDroid
                                 gr.Changed = true;
                                 UpdateGroup(gr);
                             }
-                        }));
+                        });
                     };
 
                     nameView.Click += (sender, e) =>
                     {
                         int pos = (int)sectionView.Tag;
 
-                        DialogHelper.TextEntryDialog(_context, "GroupName".Translate(pos+1), _groups[pos].Name, "", new Action<string>(val =>
+                        DialogHelper.TextEntryDialog(_context, "GroupName".Translate(pos+1), _groups[pos].Name, "", val =>
                         {
                             var gr = _groups[pos];
                             if (gr.Name != val)
@@ -124,7 +124,7 @@ namespace EasySetDroid
                                 gr.Changed = true;
                                 UpdateGroup(gr);
                             }
-                        }), 0, InputTypes.ClassText);
+                        }, 0, InputTypes.ClassText);
                     };
                 }
                 else

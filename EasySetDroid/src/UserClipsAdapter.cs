@@ -114,13 +114,13 @@ namespace EasySetDroid
                                   {
                                       var pos = (int) sectionView.Tag;
                                       DialogHelper.TextEntryDialog(ctx, "CallerIDNoUser".Translate(pos + 1),
-                                                                   this[pos].Name, "", new Action<string>(val =>
+                                                                   this[pos].Name, "", val =>
                                                                                        {
                                                                                            var clip = this[pos];
                                                                                            _vm.SetClipUsername(clip,
                                                                                                                val);
                                                                                            NotifyDataSetChanged();
-                                                                                       }), 15);
+                                                                                       }, 15);
                                 };
 
 
