@@ -14,12 +14,12 @@ namespace EasySetDroid
 
         private readonly TorsariaClipsActivity _activity;
         private UserClipsViewModel _data;
-        private int _id;
+        private int _deviceId;
 
-        public TorsariaClipAdapter (TorsariaClipsActivity context, UserClipsViewModel data, int id)
+        public TorsariaClipAdapter (TorsariaClipsActivity context, UserClipsViewModel data, int deviceId)
         {
             _data = data;
-            _id = id;
+            _deviceId = deviceId;
             _activity = context;
         }
 

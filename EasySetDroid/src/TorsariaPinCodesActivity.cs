@@ -190,12 +190,12 @@ namespace EasySetDroid
 
 
         PincodesViewModel _data;
-        int _id;
+        int _deviceId;
 
-        public TorsariaPinCodeAdapter(TorsariaPinCodesActivity context, PincodesViewModel data, int id)
+        public TorsariaPinCodeAdapter(TorsariaPinCodesActivity context, PincodesViewModel data, int deviceId)
         {
             _data = data;
-            _id = id;
+            _deviceId = deviceId;
             _activity = context;
         }
 
