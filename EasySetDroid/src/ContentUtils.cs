@@ -17,16 +17,16 @@ namespace EasySetDroid
 
         public static string[] GetContacts(Context applicationContext)
         {
-            var lst = new List<string>();
-            using (var c = applicationContext.ContentResolver.Query(ContactsContract.CommonDataKinds.Phone.ContentUri, null, null, null, null))
+            var phoneNumbers = new List<string>();
+            using (var cursor = applicationContext.ContentResolver.Query(ContactsContract.CommonDataKinds.Phone.ContentUri, null, null, null, null))
             {
-                while (c.MoveToNext())
+                while (cursor.MoveToNext())
                 {
-                    var phoneNumber = c.GetString(c.GetColumnIndex("data1"));
-                    lst.Add(phoneNumber);
+                    var phoneNumber = cursor.GetString(cursor.GetColumnIndex("data1"));
+                    phoneNumbers.Add(phoneNumber);
                 }
             }
-            return lst.ToArray();
+            return phoneNumbers.ToArray();
         }
 
         public static void GetContactsAsync(Context context, Action<string[]> callBack)
