@@ -95,7 +95,7 @@ namespace EasySetDroid
         {
             _selectedGroup = gr;
 
-            ContentUtils.GetContactsAsync(this, result =>
+            ContentUtils.GetContactsAsync(this, contacts =>
             {
                 var value = "";
 
@@ -115,9 +115,9 @@ namespace EasySetDroid
                 }
 
                 RunOnUiThread(() =>
-                    DialogHelper.PhoneEntryDialog(this, "PhoneNumber".Translate(), value, result, (btnT, val) =>
+                    DialogHelper.PhoneEntryDialog(this, "PhoneNumber".Translate(), value, contacts, (button, val) =>
                     {
-                        if (btnT == DialogButtonType.Positive)
+                        if (button == DialogButtonType.Positive)
                         {
                             if (callNumber == (int)RequestCodes.GroupCallNumber1)
                             {
@@ -132,7 +132,7 @@ namespace EasySetDroid
                                 _adapter.SetPhoneNumber3(val, _selectedGroup);
                             }
                         }
-                        else if (btnT == DialogButtonType.Neutral)
+                        else if (button == DialogButtonType.Neutral)
                         {
                             StartActivityForResult(new Intent(Intent.ActionPick, Android.Provider.ContactsContract.Contacts.ContentUri), callNumber);
                         }
