@@ -158,75 +158,75 @@ namespace DeviceStorage
 
         public int GetMinPulseLength(int idx)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            return obj.MinPulseLength;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            return zeusInput.MinPulseLength;
         }
 
         public string GetMinPulseLengthStr(int idx)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            return obj.MinPulseLengthStr;                
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            return zeusInput.MinPulseLengthStr;                
         }
 
         public void SetMinPulseLength(int idx, int value)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            obj.MinPulseLength = value;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            zeusInput.MinPulseLength = value;
         }
 
         public int GetInputTimerInterval(int idx)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            return obj.TimerInterval;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            return zeusInput.TimerInterval;
         }
 
         public string GetInputTimerIntervalStr(int idx)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            return obj.TimerIntervalStr;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            return zeusInput.TimerIntervalStr;
         }
 
         public void SetInputTimerInterval(int idx, int value)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            obj.TimerInterval = value;            
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            zeusInput.TimerInterval = value;            
         }
 
         public int GetMaxNumberOfEvents(int idx)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            return obj.MaxNumberOfEvents;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            return zeusInput.MaxNumberOfEvents;
         }
 
         public string GetMaxNumberOfEventsStr(int idx)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            return obj.MaxNumberOfEventsStr;            
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            return zeusInput.MaxNumberOfEventsStr;            
         }
 
         public void SetMaxNumberOfEvents(int idx, int value)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            obj.MaxNumberOfEvents = value;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            zeusInput.MaxNumberOfEvents = value;
         }
 
         public int GetInputBlockTime(int idx)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            return obj.InputBlockTime;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            return zeusInput.InputBlockTime;
         }
 
         public string GetInputBlockTimeStr(int idx)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            return obj.InputBlockTimeStr;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            return zeusInput.InputBlockTimeStr;
             
         }
 
         public void SetInputBlockTime(int idx, int value)
         {
-            var obj = _singleInputsModel[idx] as ZeusSingleInputModel;
-            obj.InputBlockTime = value;
+            var zeusInput = _singleInputsModel[idx] as ZeusSingleInputModel;
+            zeusInput.InputBlockTime = value;
         }
 
         public string GetInputDelayStr(int idx)
