@@ -89,8 +89,7 @@ namespace DeviceStorage
             }
             else
             {
-                var str = property.Value.Replace(((int)number).ToString(), "");
-                property.Value = str;
+                property.Value = property.Value.Replace(number.ToString(), "");
             }
 
             property.Changed = true;
