@@ -17,7 +17,7 @@ namespace DeviceStorage
 
 		public string[] OutputOptions {
 			get {
-				return ParamsConstants.GetOutputOptions ((int) DeviceType.KXT1Ultimate, false);
+				return ParamsConstants.GetOutputOptions (2, false);
 			}
 		}
 
