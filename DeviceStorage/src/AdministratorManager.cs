@@ -12,30 +12,30 @@ namespace DeviceStorage
         public IEnumerable<JsonData> GetJsonObjList(int deviceId)
         {
             var jsonAdmins = new List<JsonData>();
-            foreach (var x in repository.Get<Administrator>(x => x.DeviceId.Equals(deviceId) && x.Changed))
+            foreach (var admin in repository.Get<Administrator>(x => x.DeviceId.Equals(deviceId) && x.Changed))
             {
                 var adminJson = new AdminJson
                 {
-                    Id = x.Id,
-                    DeviceId = x.DeviceId,
-                    Position = x.Position,
-                    UserName = x.UserName,
-                    PhoneNumber = x.PhoneNumber,
-                    Input1 = x.Input1,
-                    Input2 = x.Input2, 
-                    Input3 = x.Input3,
-                    Input4 = x.Input4,
-                    SystemOnOff = x.SystemArmDisarm,
-                    TamperSwitch = x.TamperSwitch,
-                    BatteryLow = x.BatteryLow,
-                    PowerDown = x.PowerDown,
-                    Control = x.ControlMode,
-                    LogFull = x.LogFull, 
-                    LowCreditAlert = x.LowCreditAlert, 
-                    PeriodicTest = x.PeriodicTest, 
-                    UnauthorizedCall = x.UnauthorizedCall, 
-                    Notify = x.Notify, 
-                    Temperature = x.Temperature,
+                    Id = admin.Id,
+                    DeviceId = admin.DeviceId,
+                    Position = admin.Position,
+                    UserName = admin.UserName,
+                    PhoneNumber = admin.PhoneNumber,
+                    Input1 = admin.Input1,
+                    Input2 = admin.Input2, 
+                    Input3 = admin.Input3,
+                    Input4 = admin.Input4,
+                    SystemOnOff = admin.SystemArmDisarm,
+                    TamperSwitch = admin.TamperSwitch,
+                    BatteryLow = admin.BatteryLow,
+                    PowerDown = admin.PowerDown,
+                    Control = admin.ControlMode,
+                    LogFull = admin.LogFull, 
+                    LowCreditAlert = admin.LowCreditAlert, 
+                    PeriodicTest = admin.PeriodicTest, 
+                    UnauthorizedCall = admin.UnauthorizedCall, 
+                    Notify = admin.Notify, 
+                    Temperature = admin.Temperature,
                 };
                 jsonAdmins.Add(adminJson);
             }
@@ -101,10 +101,10 @@ namespace DeviceStorage
         {
             var putOperations = new List<PutRequestOperation>();
 
-            foreach (var x in repository.Get<Administrator>(x => x.DeviceId.Equals(deviceId) && x.Changed))
+            foreach (var admin in repository.Get<Administrator>(x => x.DeviceId.Equals(deviceId) && x.Changed))
             {
-                putOperations.Add(new PutRequestOperation(string.Format("/rest/dev_admin/{0}/?device={1}", x.Id, x.DeviceId),
-                    GetJson(x)));
+                putOperations.Add(new PutRequestOperation(string.Format("/rest/dev_admin/{0}/?device={1}", admin.Id, admin.DeviceId),
+                    GetJson(admin)));
             }
 
             return putOperations;
@@ -113,11 +113,11 @@ namespace DeviceStorage
         public IEnumerable<PutMultipleRequestOperation> GetPutMultipleOperations(int deviceId)
         {
             var putOperations = new List<PutMultipleRequestOperation>();
-            var addAdmins = repository.Get<Administrator>(x => x.DeviceId.Equals(deviceId) && x.Changed);
+            var changedAdmins = repository.Get<Administrator>(x => x.DeviceId.Equals(deviceId) && x.Changed);
             var jsonAdmins = new List<JsonData>();
-            foreach (var a in addAdmins)
+            foreach (var admin in changedAdmins)
             {
-                jsonAdmins.Add(GetJson(a));
+                jsonAdmins.Add(GetJson(admin));
             }
             putOperations.Add(new PutMultipleRequestOperation(string.Format("/rest/dev_admin/", deviceId), jsonAdmins));
             return putOperations;

@@ -22,12 +22,12 @@ namespace DeviceStorage
 
         public void ResetAllChanged(int deviceId)
         {
-            var admins = GetAll(deviceId);
-            foreach (var admin in admins)
+            var buttons = GetAll(deviceId);
+            foreach (var button in buttons)
             {
-                admin.Changed = false;
+                button.Changed = false;
             }
-            repository.InsertOrReplaceAll(admins);
+            repository.InsertOrReplaceAll(buttons);
         }
 
         public ButtonManager(SQLiteConnection conn)
@@ -55,8 +55,7 @@ namespace DeviceStorage
                 {
                     Id = buttonJson.Id,
                     DeviceID = buttonJson.DeviceId,
-                    Position = buttonJson.Position
-,
+                    Position = buttonJson.Position,
                     UserName1 = buttonJson.UserName1,
                     UserName2 = buttonJson.UserName2,
                     UserName3 = buttonJson.UserName3,
@@ -80,28 +79,28 @@ namespace DeviceStorage
         public IEnumerable<JsonData> GetJsonObjList(int deviceId)
         {
             var jsonButtons = new List<JsonData>();
-            foreach (var x in repository.Get<IntercomButton>(x => x.DeviceID.Equals(deviceId)))
+            foreach (var button in repository.Get<IntercomButton>(x => x.DeviceID.Equals(deviceId)))
             {
                 var buttonJson = new IntercomButtonJson
                 {
-                    Id = x.Id,
-                    DeviceId = x.DeviceID,
-                    Position = x.Position,
-                    UserName1 = x.UserName1,
-                    UserName2 = x.UserName2,
-                    UserName3 = x.UserName3,
-                    UserName4 = x.UserName4,
-                    UserName5 = x.UserName5,
-                    PhoneNumber1 = x.PhoneNumber1,
-                    PhoneNumber2 = x.PhoneNumber2,
-                    PhoneNumber3 = x.PhoneNumber3,
-                    PhoneNumber4 = x.PhoneNumber4,
-                    PhoneNumber5 = x.PhoneNumber5,
-                    DelayBetweenCalls = x.DelayBetweenCalls,
-                    ExtensionNo = x.ExtensionNo,
-                    ExtensionNoDelay = x.ExtensionNoDelay, 
-                    WorkTimeStart = x.WorkTimeStart, 
-                    WorkTimeEnd = x.WorkTimeEnd,
+                    Id = button.Id,
+                    DeviceId = button.DeviceID,
+                    Position = button.Position,
+                    UserName1 = button.UserName1,
+                    UserName2 = button.UserName2,
+                    UserName3 = button.UserName3,
+                    UserName4 = button.UserName4,
+                    UserName5 = button.UserName5,
+                    PhoneNumber1 = button.PhoneNumber1,
+                    PhoneNumber2 = button.PhoneNumber2,
+                    PhoneNumber3 = button.PhoneNumber3,
+                    PhoneNumber4 = button.PhoneNumber4,
+                    PhoneNumber5 = button.PhoneNumber5,
+                    DelayBetweenCalls = button.DelayBetweenCalls,
+                    ExtensionNo = button.ExtensionNo,
+                    ExtensionNoDelay = button.ExtensionNoDelay, 
+                    WorkTimeStart = button.WorkTimeStart, 
+                    WorkTimeEnd = button.WorkTimeEnd,
                 };
                 jsonButtons.Add(buttonJson);
             }
