@@ -49,12 +49,12 @@ namespace DeviceStorage
             List<PutMultipleRequestOperation> output = new List<PutMultipleRequestOperation>();
             IEnumerable<Userclip> changedClips = repository.Get<Userclip>(x => x.DeviceID == deviceId && x.Changed);
 
-            var toUp = new List<JsonData>();
+            var clipsJson = new List<JsonData>();
             foreach (Userclip dbClip in changedClips)
             {
-                 toUp.Add(GetJson(dbClip));
+                 clipsJson.Add(GetJson(dbClip));
             }
-            output.Add(new PutMultipleRequestOperation(String.Format("/rest/dev_users/", deviceId),toUp));
+            output.Add(new PutMultipleRequestOperation(String.Format("/rest/dev_users/", deviceId),clipsJson));
 
             return output;
         }

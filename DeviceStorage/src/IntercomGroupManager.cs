@@ -78,12 +78,12 @@ namespace DeviceStorage
         {
             List<PutMultipleRequestOperation> output = new List<PutMultipleRequestOperation>();
             IEnumerable<IntercomGroup> changedGroups = repository.Get<IntercomGroup>(x => x.deviceId == deviceId && x.Changed);
-            var toUp = new List<JsonData>();
+            var groupsJson = new List<JsonData>();
             foreach (IntercomGroup dbG in changedGroups)
             {
-                toUp.Add(GetJson(dbG));
+                groupsJson.Add(GetJson(dbG));
             }
-            output.Add(new PutMultipleRequestOperation("/rest/dev_intercom_lcd/",toUp ));
+            output.Add(new PutMultipleRequestOperation("/rest/dev_intercom_lcd/",groupsJson ));
 
             return output;
         }

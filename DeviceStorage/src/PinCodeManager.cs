@@ -84,11 +84,11 @@ namespace DeviceStorage
         public IEnumerable<JsonData> GetChangedCodes(int tableNo, int deviceId)
         {
             var changedParameters = new List<JsonData>();
-            var dbList = repository.Get<PinCode>(x => (x.DeviceID.Equals(deviceId)) && x.Changed && x.TableNo == tableNo);
+            var dbPins = repository.Get<PinCode>(x => (x.DeviceID.Equals(deviceId)) && x.Changed && x.TableNo == tableNo);
 
-            foreach (var dbAppList in dbList)
+            foreach (var dbPin in dbPins)
             {
-                changedParameters.Add(GetJson(dbAppList));
+                changedParameters.Add(GetJson(dbPin));
             }            
             return changedParameters;
         }
