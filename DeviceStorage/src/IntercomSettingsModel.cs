@@ -97,7 +97,7 @@ namespace DeviceStorage
 
         protected override void GetData(params object[] args)
         {
-            var num = (int) args[1];
+            var buttonsCount = (int) args[1];
 
             _microphoneLevel = GetProperty("sis-mic");
             _speakerLevel = GetProperty("sis-spk");
@@ -108,7 +108,7 @@ namespace DeviceStorage
             _disabledPeopleAudioFeedBack = GetProperty("sis-sdis");
 
             Buttons = new List<IntercomButtonViewModel>();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < buttonsCount; i++)
             {
                 Buttons.Add(new IntercomButtonViewModel(DbManager, deviceId, i + 1));
             }

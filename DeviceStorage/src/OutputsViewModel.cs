@@ -138,7 +138,7 @@ namespace DeviceStorage
             var module = args[2].ToString();
             var isWiegand = deviceType.Equals(DeviceType.WIGI) || deviceType.Equals(DeviceType.WLOCK) || deviceType.Equals(DeviceType.GSW1);
             var isZeus = deviceType.Equals(DeviceType.ZEUS4_MC) || deviceType.Equals(DeviceType.ZEUS4_MC_LITE) || deviceType.Equals(DeviceType.ZEUS4_VD) || deviceType.Equals(DeviceType.ZEUS4_VD_LITE) || deviceType.Equals(DeviceType.ZEUS8);
-            var isZeus2 = deviceType.Equals(DeviceType.ZEUS4_MC) || deviceType.Equals(DeviceType.ZEUS4_VD) || deviceType.Equals(DeviceType.ZEUS8);
+            var hasFourInputs = deviceType.Equals(DeviceType.ZEUS4_MC) || deviceType.Equals(DeviceType.ZEUS4_VD) || deviceType.Equals(DeviceType.ZEUS8);
             CommonOutputModes = ParamsConstants.GetOutputOptions(outputsCount, true);
 
             if (!deviceType.Equals(DeviceType.KC))
@@ -148,7 +148,7 @@ namespace DeviceStorage
                 {
                     _input2Activate = GetProperty("soaos-od2");
 
-                    if (isZeus2)
+                    if (hasFourInputs)
                     {
                         _input3Activate = GetProperty("soaos-od3");
                         _input4Activate = GetProperty("soaos-od4");
@@ -246,8 +246,8 @@ namespace DeviceStorage
         }
 
 
-        public OutputsViewModel(SettingsManager manager, int deviceId, int outputsCount, DeviceType sType, string module = "") :
-            base(manager, deviceId, outputsCount, sType, module) 
+        public OutputsViewModel(SettingsManager manager, int deviceId, int outputsCount, DeviceType deviceType, string module = "") :
+            base(manager, deviceId, outputsCount, deviceType, module) 
         { }
     }
 
