@@ -374,11 +374,11 @@ namespace DeviceStorage
 
         public void SetDateStart(TemporaryPinCode code, DateTime value)
         {
-            string timerValue = value.ToString("yyyy-MM-dd");
+            string dateValue = value.ToString("yyyy-MM-dd");
 
-            if (code.DateStart != timerValue)
+            if (code.DateStart != dateValue)
             {
-                code.DateStart = timerValue;
+                code.DateStart = dateValue;
                 this.UpdateCode(code);
             }
            
@@ -386,11 +386,11 @@ namespace DeviceStorage
 
         public void SetDateEnd(TemporaryPinCode code, DateTime value)
         {
-            string timerValue = value.ToString("yyyy-MM-dd");
+            string dateValue = value.ToString("yyyy-MM-dd");
 
-            if (code.DateEnd != timerValue)
+            if (code.DateEnd != dateValue)
             {
-                code.DateEnd = timerValue;
+                code.DateEnd = dateValue;
                 this.UpdateCode(code);
             }
         }
@@ -551,8 +551,8 @@ namespace DeviceStorage
 
             for (int i = 0; i < 7; ++i)
             {
-                bool val = code.SelectedDays == null || code.SelectedDays.Contains(i.ToString());
-                dict.Add(ParamsConstants.DaysOptions[i], val);
+                bool dayChecked = code.SelectedDays == null || code.SelectedDays.Contains(i.ToString());
+                dict.Add(ParamsConstants.DaysOptions[i], dayChecked);
             }
 
             return dict;

@@ -59,8 +59,8 @@ namespace DeviceStorage
 			IDictionary<string, bool> result = new Dictionary<string, bool>(7);
 			for (int i = 0; i < 7; i++)
 			{
-				bool allBoxesChecked = code.SelectedDays == null || code.SelectedDays.Contains(i.ToString());
-				result.Add(DaysOptions[i], allBoxesChecked);
+				bool dayChecked = code.SelectedDays == null || code.SelectedDays.Contains(i.ToString());
+				result.Add(DaysOptions[i], dayChecked);
 			}
 			return result;
 		}
