@@ -194,17 +194,15 @@ namespace DeviceStorage
 
         private bool GetSharedOutputProperty(string module, string val)
         {
-            var cloned = val;
-
             int i = 0;
             if (int.TryParse(module, out i))
             {
                 // if it's digit
                 var reg = @"^\d+(?=.*)";
-                return Regex.Match(cloned.Trim('0'), reg).Value.Contains(i.ToString());
+                return Regex.Match(val.Trim('0'), reg).Value.Contains(i.ToString());
             }
 
-            return cloned.Contains(module);
+            return val.Contains(module);
         }
 
         private string FormatSharedOutputValue(string value, string currentValue)
