@@ -103,27 +103,27 @@ namespace DeviceStorage
         {
             foreach (var r in response)
             {
-                var toSearchOne = repository.Get<Settings>(x => x.DeviceID.Equals(r.DeviceId)
+                var groupSettings = repository.Get<Settings>(x => x.DeviceID.Equals(r.DeviceId)
                                                       && x.UrlGroup.Equals(r.UrlGroup)).ToList();
 
                 foreach (var kv in r.Data)
                 {
-                    var settingsObj = toSearchOne.Find(x => x.Name.Equals(kv.Key));
+                    var setting = groupSettings.Find(x => x.Name.Equals(kv.Key));
 
-                    if (settingsObj != null)
+                    if (setting != null)
                     {
-                        settingsObj.Value = kv.Value.ToString();
+                        setting.Value = kv.Value.ToString();
                     }
                     else
                     {
-                        settingsObj = new Settings();
-                        settingsObj.DeviceID = r.DeviceId;
-                        settingsObj.Name = kv.Key;
-                        settingsObj.Value = kv.Value.ToString();
-                        settingsObj.UrlGroup = r.UrlGroup;
+                        setting = new Settings();
+                        setting.DeviceID = r.DeviceId;
+                        setting.Name = kv.Key;
+                        setting.Value = kv.Value.ToString();
+                        setting.UrlGroup = r.UrlGroup;
                     }
 
-                    repository.InsertOrReplace(settingsObj);
+                    repository.InsertOrReplace(setting);
                 }
             }
         }
