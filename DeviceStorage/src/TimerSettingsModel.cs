@@ -24,8 +24,8 @@ namespace DeviceStorage
 
         public string GetTimerModeDescr(int timer)
         {
-            var i = SingleTimerSett.Find(x => x.TimerNo.Equals(timer)).TimerMode;
-            return ModeOptions[i];
+            var mode = SingleTimerSett.Find(x => x.TimerNo.Equals(timer)).TimerMode;
+            return ModeOptions[mode];
         }
 
         public void SetTimerMode(int timer, int idx)
@@ -40,8 +40,8 @@ namespace DeviceStorage
 
         public string GetTimerOutputDescr(int timer)
         {
-            var i = SingleTimerSett.Find(x => x.TimerNo.Equals(timer)).TimerOutput;
-            return OutputOptions[i];
+            var output = SingleTimerSett.Find(x => x.TimerNo.Equals(timer)).TimerOutput;
+            return OutputOptions[output];
         }
 
         public void SetTimerOutput(int timer, int idx)
@@ -61,8 +61,8 @@ namespace DeviceStorage
 
         public string GetTimerOutputModeDescr(int timer)
         {
-            var i = SingleTimerSett.Find(x => x.TimerNo.Equals(timer)).TimerOutputMode;
-            return OutputModeOptions[i];
+            var outputMode = SingleTimerSett.Find(x => x.TimerNo.Equals(timer)).TimerOutputMode;
+            return OutputModeOptions[outputMode];
         }
 
         public string GetHolidays(int timer)
