@@ -18,16 +18,16 @@ namespace DeviceStorage
 			var list = new List <PutRequestOperation> ();
 			var dbTimers = repository.Get<Timer> (x => x.DeviceID.Equals (deviceId) &&
 				x.Changed);
-			foreach (var dbParam in dbTimers) {
-				if (!string.IsNullOrEmpty (dbParam.TimerFrom)) {
+			foreach (var dbTimer in dbTimers) {
+				if (!string.IsNullOrEmpty (dbTimer.TimerFrom)) {
 					list.Add (new PutRequestOperation (
-						string.Format ("/rest/dev_timer/{0}/", dbParam.Id, dbParam.DeviceID),
-						GetResetJson (dbParam)));
+						string.Format ("/rest/dev_timer/{0}/", dbTimer.Id, dbTimer.DeviceID),
+						GetResetJson (dbTimer)));
 				} 
 
 				list.Add (new PutRequestOperation (
-					string.Format ("/rest/dev_timer/{0}/", dbParam.Id, dbParam.DeviceID), 
-					GetJson (dbParam)));
+					string.Format ("/rest/dev_timer/{0}/", dbTimer.Id, dbTimer.DeviceID), 
+					GetJson (dbTimer)));
 			}
 			return list.OrderBy (
 				x => string.IsNullOrEmpty ((x.JsonData as TimerJson).TimeFrom) == false);
@@ -38,8 +38,8 @@ namespace DeviceStorage
 			var dbTimers = repository.Get<Timer> (x => x.DeviceID.Equals (deviceId) &&
 				x.Changed);
 			var jsonlist = new List <JsonData> ();
-			foreach (var dbParam in dbTimers) {
-				jsonlist.Add (GetJson (dbParam));
+			foreach (var dbTimer in dbTimers) {
+				jsonlist.Add (GetJson (dbTimer));
 			}
 			list.Add (new PutMultipleRequestOperation (
 				string.Format ("/rest/dev_timer/", deviceId),

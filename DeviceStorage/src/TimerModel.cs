@@ -164,9 +164,9 @@ namespace DeviceStorage
 
         public string GetTimerSummary(Timer timer)
         {
-            var s1 = DateTime.Parse(timer.TimerFrom).ToString("HH:mm");
-            var s2 = DateTime.Parse(timer.TimerTo).ToString("HH:mm");
-            return s1 + " - " + s2;
+            var timeFrom = DateTime.Parse(timer.TimerFrom).ToString("HH:mm");
+            var timeTo = DateTime.Parse(timer.TimerTo).ToString("HH:mm");
+            return timeFrom + " - " + timeTo;
         }
 
         public DateTime GetTimerFromValue(int idx)
