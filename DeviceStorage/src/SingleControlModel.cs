@@ -124,27 +124,27 @@ namespace DeviceStorage
 
         public string GetCommandString(int? command, bool appendSemiColon)
         {
-            string final;
+            string commandText;
             if (command.HasValue)
             {
-                final = string.Format("ORC{0}={1}", _output, command);
+                commandText = string.Format("ORC{0}={1}", _output, command);
             }
             else
             {
-                final = string.Format("ORC{0}", _output);
+                commandText = string.Format("ORC{0}", _output);
             }
 
             if (!string.IsNullOrEmpty(_module))
             {
-                final = (_module) + final;
+                commandText = _module + commandText;
             }
 
             if (appendSemiColon)
             {
-                final = ";" + final + ";";
+                commandText = ";" + commandText + ";";
             }
          
-            return final;
+            return commandText;
         }
 
         public void SetSuccess(int command)
